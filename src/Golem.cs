@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/// <summary>
+/// Indestructible statue that freezes while the hero faces it.
+/// </summary>
+public class Golem : Character
+{
+	public override void initialize(GameController p_controller, int p_layer)
+	{
+		base.initialize(p_controller, p_layer);
+		id = 256;
+		falls = true;
+		patrolling = true;
+		team = 2;
+		looking = ((!(base.transform.localScale.x == 1f)) ? Vector2.left : Vector2.right);
+		m_reverseFlip = true;
+		setRenderOrder(4);
+		indestructible = true;
+	}
+
+	public override void planMove()
+	{
+		float x = m_controller.player.position.x;
+		// The hero faces the golem (or stands on its column) so it does not move; otherwise the
+		// normal move runs only when fallCheck passes.
+		if ((position.x >= x && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= x && m_controller.player.looking.Equals(Vector2.right)))
+		{
+			killPatrol();
+		}
+		else if (fallCheck())
+		{
+			base.planMove();
+		}
+	}
+
+	public override void animate()
+	{
+		float x = m_controller.player.position.x;
+		// flag is true when the hero looks away; it then blinks when idle.
+		bool flag = !((position.x >= x && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= x && m_controller.player.looking.Equals(Vector2.right)));
+		if (m_stateController.current.Equals(GameStateDefinition.ENEMY_MOVE))
+		{
+			if (!flag && !m_animator.currentAnimationName.Equals("walk"))
+			{
+				m_animator.Play("walk");
+			}
+		}
+		else if (flag)
+		{
+			if (!m_animator.currentAnimationName.Equals("blink"))
+			{
+				m_animator.Play("blink");
+			}
+		}
+		else if (!m_animator.currentAnimationName.Equals("idle"))
+		{
+			m_animator.Play("idle");
+		}
+	}
+}
