@@ -186,6 +186,10 @@ public class AudioManager : SingletonBehaviour<AudioManager> {
         }
     }
 
+    public void play(string key, AudioType slot) {
+        play(key, (int)slot);
+    }
+
     public void playDistanceSound(string p_key, Vector2 p_ear, Vector2 p_point, int slot = 0, float p_volumeScale = 1f) {
         var audio = m_storage.Find(x => x.key == p_key);
 

@@ -26,6 +26,13 @@ public class Entity : MonoBehaviour
 
 	public const int PLAYER = 1;
 	public const int ENEMY = 2;
+	public const int ID_WALKER = Entities.PATROLLER;
+	public const int ID_CHARACTER = Entities.PLAYER;
+	public const int ID_HOLE = 0x10000;
+	public const int TEAM_1 = ENEMY;
+	public const int LAYER_PLAYER = MapController.ENTITY_LAYER;
+	public const int LAYER_ENTITY = MapController.PHYSICS_LAYER;
+	public const int LAYER_ENEMY = MapController.PLAYER_MISSILE_LAYER;
 	
 	public int id {get; set;}
 	public Vector2 position {get; set;}

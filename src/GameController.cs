@@ -30,6 +30,11 @@ public class GameController : MonoBehaviour
 
     public const int TURN_DELAY = 3;
 
+    /// <summary>
+    /// Logic frames of one side's move; Entity.move covers a tile in 3 frames.
+    /// </summary>
+    public const int TIME_PER_TURN = 3;
+
     public const float FRAME_TIME = 0.040000003f;
 
     public const int SHAKE_DISTANCE_MAX = 12;
@@ -70,6 +75,7 @@ public class GameController : MonoBehaviour
     public GameObject m_victorianBackgroundCameraAttachment;
     public Transform m_victorianParallax;
     public Cloud m_victorianClouds;
+    public Lightening m_lightening;
 
     [Header("Lab Background")]
     public GameObject m_labBackground;
@@ -244,6 +250,7 @@ public class GameController : MonoBehaviour
             // 22 wide.
             backgroundParallax.size = new Vector2(m_map.level.width + 2, backgroundParallax.size.y);
             m_cloud = m_victorianClouds;
+            m_lightening.initialize(this);
         }
         else if (m_controller.levelData.getCurrentIndex() < 12)
         {
@@ -344,6 +351,7 @@ public class GameController : MonoBehaviour
 
         m_stateController.update();
         m_map.update();
+        if (m_victorianBackground.activeSelf) m_lightening.update();
 
         // Reset values.
         m_holdingFireAction = false;

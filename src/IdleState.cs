@@ -116,7 +116,7 @@ public class IdleState : GameState
                 m_stateController.setState(GameStateDefinition.PRE_PLAYER_MOVE);
                 m_player.stakeShake = 0;
             }
-        } else if((inputCode & (SwipeDirection.FIRE)) != 0) {
+        } else if((inputCode & (SwipeDirection.TAP)) != 0) {
             Debug.Log(inputCode);
             m_map.createUndoPoint();
             // Fires one stake from the player's cell in the facing direction; the next turn is

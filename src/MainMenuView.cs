@@ -145,6 +145,10 @@ public class MainMenuView : View
 	{
 		Application.OpenURL ("http://www.ralnozo.example/privacy/");
 	}
+	void openRalnozoGames()
+	{
+		Application.OpenURL ("http://www.ralnozo.example/");
+	}
     //Implemented Functions -----------------------------------------------------------------------
 
 

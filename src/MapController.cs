@@ -70,6 +70,7 @@ public class MapController : MonoBehaviour
         m_level = new Level();
         m_level.decode(m_controller.levelJson);
         createLevel(m_level);
+        entityCollisionCheck(enemyEntities, true);
     }
 
     public Dictionary<Vector2, Entity> getLayer(int p_layer)

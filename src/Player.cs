@@ -64,8 +64,11 @@ public class Player : Character
         // read as moves.
         if (EventSystem.current.IsPointerOverGameObject())
             return 0;
-        else
-            return m_inputController.getSwipeDirection();
+        // A swipe or tap wins; without one the arrow/WASD keys and Space are read (ZERO when none).
+        int l_swipe = m_inputController.getSwipeDirection();
+        if (m_usePcControls && l_swipe <= SwipeDirection.ZERO)
+            return m_inputController.getSwipeDirectionPC();
+        return l_swipe;
     }
 
     /// <summary>
@@ -87,7 +90,7 @@ public class Player : Character
                 m_animator.Play("DEATH");
             }
         }
-        else if (m_stateController.current == GameStateDefinition.PLAYER_MOVE_INTRO)
+        else if (m_stateController.current == GameStateDefinition.INTRO)
         {
             if (!m_animator.currentAnimationName.Equals("INTRO"))
             {

@@ -1,0 +1,6 @@
+public enum EntityMaterial
+{
+    NONE,
+    WOOD,
+    FIRE
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// Ends the hunter's side of a turn: collisions, then the next moves of the player side, then the
+/// enemies plan theirs and ENEMY_MOVE starts.
+/// </summary>
+public class PlayerMoveState : GameState
+{
+    public PlayerMoveState(GameController p_controller) : base(p_controller) {
+    }
+
+    public override void update() {
+        ++m_turnFrames;
+        // Stake hits happen here, before the enemies plan (ReWalker.death counts on it).
+        m_player.checkCollision();
+        m_map.entityCollisionCheck(m_map.playerEntities, false);
+        // A collision that finished the level (the exit) skips the turn handover.
+        if(m_stateController.current == GameStateDefinition.FINISH) {
+            return;
+        }
+        Character.playerWalkPhase = Character.playerWalkPhase == 0? 1:0;
+        if(!m_player.active) {
+            m_controller.death();
+            return;
+        }
+        // Entities added while planning are planned by whoever added them (BulletBlock's
+        // fireball), so only the ones listed now are planned here.
+        int count = m_map.playerEntities.Count;
+        for(int i = 0; i < count; ++i) {
+            Entity e = m_map.playerEntities[i];
+            if(e.active) {
+                // Directions are planned afresh each turn; a pushed or landed crate keeps none.
+                e.direction = Vector2.zero;
+                e.planMove();
+            }
+        }
+        count = m_map.enemyEntities.Count;
+        for(int i = 0; i < count; ++i) {
+            Entity e = m_map.enemyEntities[i];
+            if(e.active) {
+                e.planMove();
+                // FastWalker's second step.
+                if(e.doubleMove) {
+                    e.planMove();
+                }
+            }
+        }
+        m_turnCount = GameController.TIME_PER_TURN;
+        m_stateController.setState(GameStateDefinition.ENEMY_MOVE);
+    }
+}

@@ -1,0 +1,70 @@
+// Stand-in for Unity's Input and KeyCode (headless, for this project): the host sets the state between frames;
+// the Down/Up queries are true only on the frame the state changed.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_keysLast = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
+        static readonly bool[] s_buttons = new bool[3];
+        static readonly bool[] s_buttonsLast = new bool[3];
+        static readonly bool[] s_buttonsDown = new bool[3];
+        static readonly bool[] s_buttonsUp = new bool[3];
+
+        public static Vector3 mousePosition { get; private set; }
+        public static int touchCount { get { return 0; } }
+
+        public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
+        public static bool GetMouseButton(int button) { return s_buttons[button]; }
+        public static bool GetMouseButtonDown(int button) { return s_buttonsDown[button]; }
+        public static bool GetMouseButtonUp(int button) { return s_buttonsUp[button]; }
+
+        // Host-facing setters.
+        public static void SetMousePosition(Vector3 position) { mousePosition = position; }
+        public static void SetMouseButton(int button, bool down) { s_buttons[button] = down; }
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down) s_keys.Add(key);
+            else s_keys.Remove(key);
+        }
+
+        internal static void BeginFrame()
+        {
+            s_keysDown.Clear();
+            s_keysUp.Clear();
+            foreach (KeyCode k in s_keys) if (!s_keysLast.Contains(k)) s_keysDown.Add(k);
+            foreach (KeyCode k in s_keysLast) if (!s_keys.Contains(k)) s_keysUp.Add(k);
+            s_keysLast.Clear();
+            s_keysLast.UnionWith(s_keys);
+            for (int i = 0; i < s_buttons.Length; i++)
+            {
+                s_buttonsDown[i] = s_buttons[i] && !s_buttonsLast[i];
+                s_buttonsUp[i] = !s_buttons[i] && s_buttonsLast[i];
+                s_buttonsLast[i] = s_buttons[i];
+            }
+        }
+
+        internal static void Reset()
+        {
+            s_keys.Clear();
+            s_keysLast.Clear();
+            for (int i = 0; i < s_buttons.Length; i++) s_buttons[i] = s_buttonsLast[i] = false;
+            BeginFrame();
+            mousePosition = Vector3.zero;
+        }
+    }
+}
