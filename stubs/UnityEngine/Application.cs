@@ -41,8 +41,6 @@ namespace UnityEngine
 
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
-        public static bool isEditor { get { return false; } }
-
         public static void OpenURL(string url) { Engine.Print("OpenURL " + url); }
 
         public static void Quit()

@@ -68,11 +68,7 @@ namespace UnityEngine
                     l_t.localPosition = t.localPosition;
                     l_t.localScale = t.localScale;
                     l_t.localEulerAngles = t.localEulerAngles;
-                    if (t is RectTransform rt)
-                    {
-                        ((RectTransform)l_t).anchoredPosition = rt.anchoredPosition;
-                        ((RectTransform)l_t).sizeDelta = rt.sizeDelta;
-                    }
+                    if (t is RectTransform rt) ((RectTransform)l_t).anchoredPosition = rt.anchoredPosition;
                 }
             }
             foreach (Transform child in src.transform.m_children)

@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public float aspect = 16f / 9f;
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public Color backgroundColor = Color.black;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
@@ -53,8 +52,6 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
 
-        public Material sharedMaterial { get { return m_material; } set { m_material = value; } }
-
         /// <summary>As in the engine: the first read gives this renderer its own copy of the material.</summary>
         public Material material
         {
@@ -76,8 +73,7 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public bool flipX;
-        public bool flipY;
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1f, 1f);
         public SpriteDrawMode drawMode;
         public SpriteMaskInteraction maskInteraction;
     }

@@ -27,7 +27,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -99,26 +98,17 @@ namespace UnityEngine
     /// <summary>Reads file:// (or plain path) URLs synchronously; done at once, with text or error.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        public string url { get; private set; }
         public string text { get; private set; }
         public string error { get; private set; }
-        public byte[] bytes { get; private set; }
-        public bool isDone { get { return true; } }
 
         public WWW(string url)
         {
-            this.url = url;
             string l_path = url.StartsWith("file://") ? url.Substring(7) : url;
-            try
-            {
-                bytes = File.ReadAllBytes(l_path);
-                text = File.ReadAllText(l_path);
-            }
+            try { text = File.ReadAllText(l_path); }
             catch (Exception e)
             {
                 error = e.Message;
                 text = "";
-                bytes = new byte[0];
             }
         }
 

@@ -39,8 +39,7 @@ namespace UnityEngine
                         foreach (JsonProperty p in l_doc.RootElement.EnumerateObject())
                         {
                             if (p.Value.ValueKind == JsonValueKind.String) s_values[p.Name] = p.Value.GetString();
-                            else if (p.Value.TryGetInt32(out int i)) s_values[p.Name] = i;
-                            else s_values[p.Name] = p.Value.GetSingle();
+                            else s_values[p.Name] = p.Value.GetInt32();
                         }
                     }
                 }
@@ -49,20 +48,11 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            if (!Values.TryGetValue(key, out v)) return defaultValue;
-            return v is float f ? f : v is int i ? i : defaultValue;
-        }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value; }
 
         public static void Save()

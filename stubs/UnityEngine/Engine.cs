@@ -117,8 +117,6 @@ namespace UnityEngine
         internal static double s_time;
         public static float deltaTime { get; internal set; }
         public static float time { get { return (float)s_time; } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float unscaledTime { get { return time; } }
         public static int frameCount { get { return Engine.FrameCount; } }
     }
 }

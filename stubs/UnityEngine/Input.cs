@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input and KeyCode (headless, for this project): the host sets the state between frames;
-// the Down/Up queries are true only on the frame the state changed.
+// GetKeyDown and GetMouseButtonDown/Up are true only on the frame the state changed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,18 +17,15 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_keysLast = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
         static readonly bool[] s_buttons = new bool[3];
         static readonly bool[] s_buttonsLast = new bool[3];
         static readonly bool[] s_buttonsDown = new bool[3];
         static readonly bool[] s_buttonsUp = new bool[3];
 
         public static Vector3 mousePosition { get; private set; }
-        public static int touchCount { get { return 0; } }
 
         public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
         public static bool GetMouseButton(int button) { return s_buttons[button]; }
         public static bool GetMouseButtonDown(int button) { return s_buttonsDown[button]; }
         public static bool GetMouseButtonUp(int button) { return s_buttonsUp[button]; }
@@ -45,9 +42,7 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             s_keysDown.Clear();
-            s_keysUp.Clear();
             foreach (KeyCode k in s_keys) if (!s_keysLast.Contains(k)) s_keysDown.Add(k);
-            foreach (KeyCode k in s_keysLast) if (!s_keys.Contains(k)) s_keysUp.Add(k);
             s_keysLast.Clear();
             s_keysLast.UnionWith(s_keys);
             for (int i = 0; i < s_buttons.Length; i++)

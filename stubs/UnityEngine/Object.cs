@@ -151,8 +151,6 @@ namespace UnityEngine
             Life.Refresh(this);
         }
 
-        public bool CompareTag(string p_tag) { return tag == p_tag; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -195,8 +193,6 @@ namespace UnityEngine
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
-        public bool CompareTag(string p_tag) { return m_gameObject.tag == p_tag; }
-
         public T GetComponent<T>()
         {
             foreach (Component c in m_gameObject.m_components)
@@ -238,16 +234,6 @@ namespace UnityEngine
             foreach (Component c in t.gameObject.m_components)
                 if (c is T tc && !c.m_destroyed) list.Add(tc);
             foreach (Transform child in t.m_children) Collect(child, includeInactive, list);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.m_parent)
-            {
-                T l_found = t.GetComponent<T>();
-                if (l_found != null) return l_found;
-            }
-            return default(T);
         }
     }
 
@@ -303,8 +289,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in m_coroutines.ToArray()) c.Stop();
         }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     // The lifecycle messages, called by reflection like the engine does.

@@ -30,8 +30,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>Host-facing: the builder that composes the named scene.</summary>
         public static void Register(string name, Action builder) { s_builders[name] = builder; }
 
-        public static Scene GetActiveScene() { return new Scene(s_active); }
-
         public static Scene GetSceneByName(string name) { return new Scene(s_loaded.Contains(name) ? name : null); }
 
         public static bool SetActiveScene(Scene scene)

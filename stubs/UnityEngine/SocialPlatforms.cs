@@ -7,22 +7,14 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         string id { get; }
-        string userName { get; }
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 
     internal class LocalUser : ILocalUser
     {
-        public string id { get { return authenticated ? "local-user" : "0"; } }
-        public string userName { get { return authenticated ? "Local User" : ""; } }
-        public bool authenticated { get; internal set; }
+        public string id { get { return "local-user"; } }
 
-        public void Authenticate(Action<bool> callback)
-        {
-            authenticated = true;
-            if (callback != null) callback(true);
-        }
+        public void Authenticate(Action<bool> callback) { callback(true); }
     }
 }
 
@@ -30,10 +22,6 @@ namespace UnityEngine
 {
     public static class Social
     {
-        static readonly LocalUser s_user = new LocalUser();
-
-        static Social() { Engine.Resetting += () => s_user.authenticated = false; }
-
-        public static ILocalUser localUser { get { return s_user; } }
+        public static ILocalUser localUser { get; } = new LocalUser();
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
-        public void RemoveAllListeners() { m_listeners.Clear(); }
         public void Invoke() { foreach (UnityAction a in m_listeners.ToArray()) a(); }
     }
 
@@ -27,7 +26,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { m_listeners.Remove(call); }
-        public void RemoveAllListeners() { m_listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_listeners.ToArray()) a(arg0); }
     }
 }
@@ -37,8 +35,6 @@ namespace UnityEngine.UI
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-
-        public bool IsInteractable() { return interactable; }
     }
 
     public class Button : Selectable
@@ -68,8 +64,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-
-        public void SetIsOnWithoutNotify(bool value) { m_isOn = value; }
     }
 
     public class Graphic : MonoBehaviour
@@ -85,7 +79,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     public class CanvasScaler : MonoBehaviour
