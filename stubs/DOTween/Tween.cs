@@ -158,7 +158,6 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.m_ease = ease; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.m_loops = loops; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.m_delay = delay; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_onComplete = action; return t; }
     }
 }
