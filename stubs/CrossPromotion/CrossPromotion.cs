@@ -1,5 +1,5 @@
 // Stand-in for the cross-promotion package (headless, for this project): a promotion is shown only
-// when the setting GAME_CROSS_PROMOTION=1; its popup closes through close().
+// when the setting GAME_CROSS_PROMOTION=1.
 using System;
 using UnityEngine;
 
@@ -13,10 +13,4 @@ public class CrossPromotion
 public class PopupController : MonoBehaviour
 {
     public event Action closeAction;
-
-    public void close()
-    {
-        Engine.Print("CrossPromotion: popup closed");
-        closeAction?.Invoke();
-    }
 }
