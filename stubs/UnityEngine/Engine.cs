@@ -27,14 +27,10 @@ namespace UnityEngine
 
         public static int FrameCount { get; private set; }
 
-        /// <summary>Exceptions thrown by game code inside lifecycle calls and coroutines (printed and counted).</summary>
-        public static int ExceptionCount { get; private set; }
-
         public static void Print(string line) { Output(line); }
 
         internal static void ReportException(Exception e)
         {
-            ExceptionCount++;
             Print("Exception: " + e);
         }
 
@@ -90,7 +86,6 @@ namespace UnityEngine
             s_endOfFrame.Clear();
             s_destroys.Clear();
             FrameCount = 0;
-            ExceptionCount = 0;
             BuildingAssets = false;
             Time.s_time = 0;
             Time.deltaTime = 0;

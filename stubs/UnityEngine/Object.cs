@@ -274,17 +274,6 @@ namespace UnityEngine
             return l_co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in m_coroutines.ToArray())
-                if (c.m_stack.Count > 0 && c.m_stack[0] == routine) c.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in m_coroutines.ToArray()) c.Stop();

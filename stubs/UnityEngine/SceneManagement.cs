@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { this.name = name; }
 
         public bool isLoaded { get { return name != null && SceneManager.s_loaded.Contains(name); } }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
