@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Ends the hunter's side of a turn: collisions, then the next moves of the player side, then the
-/// enemies plan theirs and ENEMY_MOVE starts.
+/// The player side's move: the player-side entities move toward their planned cells frame by frame;
+/// then the player-side collisions, and only then the enemies plan theirs and ENEMY_MOVE starts, so
+/// the two sides never move between the same pair of checks.
 /// </summary>
 public class PlayerMoveState : GameState
 {
@@ -10,7 +11,17 @@ public class PlayerMoveState : GameState
     }
 
     public override void update() {
+        for(int i = 0; i < m_map.playerEntities.Count; ++i) {
+            Entity e = m_map.playerEntities[i];
+            if(e.active) {
+                e.move();
+            }
+        }
+        m_turnCount -= 1;
         ++m_turnFrames;
+        if(m_turnCount > 0) {
+            return;
+        }
         // Stake hits happen here, before the enemies plan (ReWalker.death counts on it).
         m_player.checkCollision();
         m_map.entityCollisionCheck(m_map.playerEntities, false);
@@ -25,16 +36,7 @@ public class PlayerMoveState : GameState
         }
         // Entities added while planning are planned by whoever added them (BulletBlock's
         // fireball), so only the ones listed now are planned here.
-        int count = m_map.playerEntities.Count;
-        for(int i = 0; i < count; ++i) {
-            Entity e = m_map.playerEntities[i];
-            if(e.active) {
-                // Directions are planned afresh each turn; a pushed or landed crate keeps none.
-                e.direction = Vector2.zero;
-                e.planMove();
-            }
-        }
-        count = m_map.enemyEntities.Count;
+        int count = m_map.enemyEntities.Count;
         for(int i = 0; i < count; ++i) {
             Entity e = m_map.enemyEntities[i];
             if(e.active) {

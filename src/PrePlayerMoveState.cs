@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The hunter's side of a turn: the hunter and the player-side entities (stakes, crates, holy water,
-/// gates) move toward their planned cells frame by frame until the turn count runs out.
+/// The hunter's own move: the hunter, and a crate he pushes, move toward their planned cells frame
+/// by frame until the turn count runs out; then the player-side entities (stakes, crates, holy water,
+/// gates) plan their moves and PLAYER_MOVE starts.
 /// </summary>
 public class PrePlayerMoveState : GameState
 {
@@ -20,6 +21,17 @@ public class PrePlayerMoveState : GameState
         m_turnCount -= 1;
         ++m_turnFrames;
         if(m_turnCount <= 0) {
+            // A stake fired this turn leaves the hunter's cell now, before any enemy moves.
+            int count = m_map.playerEntities.Count;
+            for(int i = 0; i < count; ++i) {
+                Entity e = m_map.playerEntities[i];
+                if(e.active) {
+                    // Directions are planned afresh each turn; a pushed or landed crate keeps none.
+                    e.direction = Vector2.zero;
+                    e.planMove();
+                }
+            }
+            m_turnCount = GameController.TIME_PER_TURN;
             m_stateController.setState(GameStateDefinition.PLAYER_MOVE);
         }
     }

@@ -151,7 +151,7 @@ public class JobTests
     [Fact]
     public void J09_FailureOffersAReviveOrARestart()
     {
-        string l_output = Run(Play + "swipe right;seconds 1;swipe right;seconds 2;show;click reviveButton;seconds 2;show;swipe right;seconds 2;click quitButton;seconds 4;show", Save(1, 2));
+        string l_output = Run(Play + "swipe right;seconds 1;swipe right;seconds 3;show;click reviveButton;seconds 2;show;swipe right;seconds 3;click quitButton;seconds 4;show", Save(1, 2));
         string[] l_shows = Shows(l_output);
         Assert.Contains("view: ReviveMenu", l_shows[0]);
         Assert.Contains("player: (3,3) dead", l_shows[0]);
@@ -247,7 +247,7 @@ public class JobTests
     [Fact]
     public void J16_AchievementsFromCountsReachTheServicesAndSoundsPlay()
     {
-        string l_output = Run(Play + "swipe right;seconds 1;click undoButton;seconds 1;swipe right;seconds 1;swipe right;seconds 2;click reviveButton;seconds 2;" +
+        string l_output = Run(Play + "swipe right;seconds 1;click undoButton;seconds 1;swipe right;seconds 1;swipe right;seconds 3;click reviveButton;seconds 2;" +
             Moves("tap;swipe right*7;swipe up*2;swipe right") + "seconds 3",
             Save(1, 2, null, "\"vampireKillCount\":99,\"zombieKillCount\":100,\"headWalkStepCount\":50,"));
         InOrder(l_output, "Audio: play gameplayMusic", "Audio: play Hunter/Step volume 1", "GameServices: achievement Undo 100%", "Audio: play Gameplay/Undo",

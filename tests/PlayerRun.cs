@@ -26,7 +26,7 @@ static class PlayerRun
         "tap;swipe right*7",
         "tap;swipe right*2;seconds 3;swipe left",
         "tap;swipe right*7",
-        "swipe right*4",
+        "swipe right*4;swipe left",
         "tap;seconds 0.6;swipe left;seconds 3",
         "tap;swipe right*9;swipe down*3;swipe left*6;swipe up;swipe left*2",
         "swipe right;tap*5;seconds 4",

@@ -346,4 +346,24 @@ public class RuleTests
         press(KeyCode.Space); // the shot, then the reload turn
         Assert.Equal(new[] { I, B, P, E, I, B, P, E, I }, l_states);
     }
+
+    [Fact]
+    public void AStakeKillsAWalkerOneToFourCellsAwayBeforeItReachesTheHunter()
+    {
+        for (int l_gap = 0; l_gap < 4; l_gap++)
+        {
+            // 10 x 5, walls round it: the hunter at (1, 2) facing right, a walker facing him l_gap cells on.
+            GameController l_game = PlayerRun.Boot("{\"level\":{\"name\":\"Probe\",\"width\":10,\"height\":5,\"startX\":1,\"startY\":2},\"layers\":{" +
+                "\"tile\":\"TiledWallMC:11,-:8,TiledWallMC:2,-:8,TiledWallMC:2,-:7,ExitMC,TiledWallMC:11\",\"entity\":\"-:31,PlayerMC,-:" + l_gap +
+                ",WalkerMC%,-:" + (17 - l_gap) + "\"},\"conn\":[],\"paths\":[]}");
+            Walker l_walker = l_game.map.enemyEntities.OfType<Walker>().Single();
+            for (int i = 0; i < 90; i++)
+            {
+                Input.SetKey(KeyCode.Space, i < 2);
+                Engine.Frame();
+            }
+            Assert.False(l_walker.active, "walker " + (l_gap + 1) + " cells away");
+            Assert.True(l_game.player.active, "walker " + (l_gap + 1) + " cells away");
+        }
+    }
 }
