@@ -110,7 +110,8 @@ namespace Host
 
         static T find<T>(string p_name, Func<T, bool> p_usable) where T : Component
         {
-            foreach (View l_view in openViews())
+            // A shown cross-promotion (its canvas group takes input) covers the views.
+            foreach (Component l_view in Boot.promoPopup.blocksRaycasts ? new Component[] { Boot.promoPopup } : openViews())
             {
                 T l_found = l_view.GetComponentsInChildren<T>().Reverse().FirstOrDefault(c => c.name == p_name && c.gameObject.activeInHierarchy && p_usable(c));
                 if (l_found != null) return l_found;

@@ -37,6 +37,15 @@ public class JobTests
     }
 
     [Fact]
+    public void J02_ACrossPromotionHoldsTheMainMenuUntilItsCloseButton()
+    {
+        string l_output = Run(Menu + "click promoCloseButton;seconds 1;click playButton;seconds 4;show", p_promotion: true);
+        Assert.DoesNotContain("menuMusic", l_output.Split("> click promoCloseButton")[0]);
+        InOrder(l_output, "view opened: MainMenu", "> click promoCloseButton", "Audio: play titleAmbient", "Audio: play menuMusic", "> click playButton");
+        Assert.Contains("view: GameHud", Shows(l_output)[0]);
+    }
+
+    [Fact]
     public void J03_LevelSelectionBrowsesShowsLocksAndCrossesPlaysAndGoesBack()
     {
         string l_output = Run(Menu + "click playButton;seconds 3;show;click backButton;seconds 3;click playButton;seconds 3;key Escape;seconds 3;" +

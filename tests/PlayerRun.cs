@@ -67,7 +67,7 @@ static class PlayerRun
     }
 
     /// <summary>Runs the player on p_script (commands split by ';') and returns what it printed.</summary>
-    public static string Run(string p_script, string p_dir = null, string p_platform = "Android", string p_streaming = null)
+    public static string Run(string p_script, string p_dir = null, string p_platform = "Android", string p_streaming = null, bool p_promotion = false)
     {
         p_dir = p_dir ?? NewDir();
         string l_script = Path.Combine(p_dir, "script.txt");
@@ -78,6 +78,7 @@ static class PlayerRun
         if (p_streaming != null) { l_start.ArgumentList.Add("--streaming-assets"); l_start.ArgumentList.Add(p_streaming); }
         l_start.Environment["GAME_DATA_DIR"] = p_dir;
         l_start.Environment["GAME_PLATFORM"] = p_platform;
+        l_start.Environment["GAME_CROSS_PROMOTION"] = p_promotion ? "1" : "0";
         using Process l_process = Process.Start(l_start);
         var l_errors = l_process.StandardError.ReadToEndAsync();
         string l_output = l_process.StandardOutput.ReadToEnd();
