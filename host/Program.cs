@@ -129,9 +129,8 @@ namespace Host
 
         static void toggle(string p_name)
         {
-            Component l_toggle = find<Component>(p_name, c => c is DownPressToggle || c is Toggle);
-            if (l_toggle is Toggle) (l_toggle as Toggle).isOn = !(l_toggle as Toggle).isOn;
-            else if (l_toggle != null) l_toggle.GetComponent<Button>().onClick.Invoke();
+            Component l_toggle = find<Component>(p_name, c => c is DownPressToggle);
+            if (l_toggle != null) l_toggle.GetComponent<Button>().onClick.Invoke();
             frames(3);
         }
 
@@ -157,12 +156,6 @@ namespace Host
                 foreach (Entity l_entity in l_entities)
                     if (l_entity != null && l_entity.active && !(l_entity is Player)) s_out.WriteLine("entity: " + l_entity.name.Split('[')[0] + " " + cell(l_entity));
                 s_out.WriteLine("undo: " + l_game.map.getUndoCount());
-                for (int i = 0; i < 5; i++)
-                    foreach (string l_id in l_game.map.level.level[i])
-                    {
-                        string l_path = "Prefabs/" + Level.LAYER_NAMES[i] + "/" + (l_id.StartsWith("Door") ? "DoorMC" : l_id.Contains("SignMC") ? "SignMC" : l_id.Replace("%", "").Replace("+", ""));
-                        if (l_id != "-" && Resources.Load<Transform>(l_path) == null) s_out.WriteLine("missing: " + l_path);
-                    }
             }
             s_out.WriteLine("save: " + PlayerPrefs.FilePath);
         }

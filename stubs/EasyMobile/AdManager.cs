@@ -9,9 +9,8 @@ namespace EasyMobile
 
     public class AdLocation
     {
-        public static readonly AdLocation Default = new AdLocation("Default");
-        public readonly string Name;
-        AdLocation(string p_name) { Name = p_name; }
+        public static readonly AdLocation Default = new AdLocation();
+        AdLocation() { }
     }
 
     public static class AdManager

@@ -5,11 +5,7 @@ using UnityEngine;
 
 namespace EasyMobile
 {
-    public class IAPProduct
-    {
-        public readonly string Name;
-        public IAPProduct(string p_name) { Name = p_name; }
-    }
+    public class IAPProduct { }
 
     public static class IAPManager
     {
@@ -30,7 +26,7 @@ namespace EasyMobile
         {
             bool l_paid = TestAnswersPaid;
             Engine.Print("Store: purchase " + productName + (l_paid ? " paid" : " unpaid"));
-            IAPProduct l_product = new IAPProduct(productName);
+            IAPProduct l_product = new IAPProduct();
             NextFrame.Run(() => (l_paid ? PurchaseCompleted : PurchaseFailed)?.Invoke(l_product));
         }
 

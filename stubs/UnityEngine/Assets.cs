@@ -84,8 +84,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object Load(string path) { return Load<Object>(path); }
-
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 }

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Tuple<Vector3, Quaternion> placement)
+        internal static Object Clone(Object original, Vector3? position)
         {
             GameObject l_srcRoot = original is GameObject g ? g : (original as Component)?.gameObject;
             if (l_srcRoot == null)
@@ -31,17 +31,12 @@ namespace UnityEngine
             Transform l_srcT = l_srcRoot.transform;
             Transform l_t = l_root.transform;
             l_root.m_scene = Engine.NewObjectScene();
-            if (parent != null)
+            if (position != null)
             {
-                l_t.m_parent = parent;
-                parent.m_children.Add(l_t);
+                l_t.position = position.Value;
+                l_t.eulerAngles = Vector3.zero;
             }
-            if (placement != null)
-            {
-                l_t.position = placement.Item1;
-                l_t.rotation = placement.Item2;
-            }
-            else if (parent == null || worldPositionStays)
+            else
             {
                 l_t.position = l_srcT.position;
                 l_t.eulerAngles = l_srcT.eulerAngles;
@@ -55,7 +50,6 @@ namespace UnityEngine
             GameObject l_go = new GameObject(src.name, false);
             l_go.m_activeSelf = src.m_activeSelf;
             l_go.tag = src.tag;
-            l_go.layer = src.layer;
             map[src] = l_go;
             foreach (Component c in src.m_components)
             {

@@ -4,11 +4,11 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Color = 2 }
 
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+    public enum SpriteDrawMode { }
 
-    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
+    public enum SpriteMaskInteraction { None = 0, VisibleOutsideMask = 2 }
 
     public class Camera : Behaviour
     {
@@ -72,7 +72,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
         public Vector2 size = new Vector2(1f, 1f);
         public SpriteDrawMode drawMode;
         public SpriteMaskInteraction maskInteraction;
@@ -130,7 +129,6 @@ namespace UnityEngine
         public string lastState { get; private set; }
 
         public void Play(string stateName) { lastState = stateName; }
-        public void Play(string stateName, int layer) { lastState = stateName; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_name = lastState }; }
     }

@@ -96,7 +96,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads file:// (or plain path) URLs synchronously; done at once, with text or error.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         public string text { get; private set; }
         public string error { get; private set; }
@@ -113,7 +113,5 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting { get { return false; } }
-
-        public void Dispose() { }
     }
 }

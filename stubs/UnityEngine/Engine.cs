@@ -112,6 +112,5 @@ namespace UnityEngine
         internal static double s_time;
         public static float deltaTime { get; internal set; }
         public static float time { get { return (float)s_time; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
     }
 }

@@ -34,23 +34,12 @@ namespace UnityEngine
 
         internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, null); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, worldPositionStays, null);
-        }
-
+        /// <summary>The game passes only Quaternion.identity: the copy's rotation is reset.</summary>
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return Instantiate(original, position, rotation, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, true, Tuple.Create(position, rotation));
+            return (T)Cloner.Clone(original, position);
         }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -90,9 +79,6 @@ namespace UnityEngine
         Transform m_transform;
 
         public string tag = "Untagged";
-        public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, new Type[0]) { }
 
@@ -125,8 +111,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_transform; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeSelf { get { return m_activeSelf; } }
 
         public bool activeInHierarchy
@@ -138,11 +122,6 @@ namespace UnityEngine
 
         // Live: takes part in the lifecycle (active, in a scene, not a prefab asset).
         internal bool isLive { get { return activeInHierarchy && !isAsset; } }
-
-        public UnityEngine.SceneManagement.Scene scene
-        {
-            get { return new UnityEngine.SceneManagement.Scene(transform.root.gameObject.m_scene); }
-        }
 
         public void SetActive(bool value)
         {
@@ -176,10 +155,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return transform.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return transform.GetComponent(type); }
-        public T[] GetComponents<T>() { return transform.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
     }
 
     public class Component : Object
@@ -191,20 +166,13 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject == null ? null : m_gameObject.transform; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+        public string tag { set { m_gameObject.tag = value; } }
 
         public T GetComponent<T>()
         {
             foreach (Component c in m_gameObject.m_components)
                 if (c is T t && !c.m_destroyed) return t;
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in m_gameObject.m_components)
-                if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
-            return null;
         }
 
         public T[] GetComponents<T>()

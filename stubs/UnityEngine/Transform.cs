@@ -37,18 +37,7 @@ namespace UnityEngine
             set { localEulerAngles = m_parent == null ? value : value - m_parent.eulerAngles; }
         }
 
-        public Quaternion rotation
-        {
-            get { return Quaternion.Euler(eulerAngles); }
-            set { eulerAngles = value.eulerAngles; }
-        }
-
-        public Vector3 lossyScale
-        {
-            get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); }
-        }
-
-        public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+        public Transform parent { get { return m_parent; } }
 
         public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 

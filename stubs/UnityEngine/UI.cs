@@ -7,7 +7,6 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class UnityEvent
@@ -17,16 +16,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
         public void Invoke() { foreach (UnityAction a in m_listeners.ToArray()) a(); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0>
-    {
-        List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { m_listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_listeners.Remove(call); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_listeners.ToArray()) a(arg0); }
     }
 }
 
@@ -45,40 +34,11 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class Toggle : Selectable
-    {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
-
-        bool m_isOn;
-
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return m_isOn; }
-            set
-            {
-                if (m_isOn == value) return;
-                m_isOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-    }
-
-    public class Graphic : MonoBehaviour
-    {
-        public Color color = Color.white;
-    }
+    public class Graphic : MonoBehaviour { }
 
     public class Text : Graphic
     {
         public string text = "";
-    }
-
-    public class Image : Graphic
-    {
-        public Sprite sprite;
     }
 
     public class CanvasScaler : MonoBehaviour

@@ -2,8 +2,5 @@
 // the game only names the type.
 namespace UnityEngine.Purchasing
 {
-    public class ProductDefinition
-    {
-        public string id;
-    }
+    public class ProductDefinition { }
 }
