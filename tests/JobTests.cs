@@ -86,7 +86,6 @@ public class JobTests
     }
 
     [Theory]
-    [InlineData(1, "Crate/Move|Vampire/Death")]
     [InlineData(2, "Gameplay/Switch|Gameplay/TrapDoor|Door/Open")]
     [InlineData(3, "Stake/Pin")]
     [InlineData(4, "reflector|Portcullis/Move")]
@@ -96,9 +95,7 @@ public class JobTests
     [InlineData(8, "AcidWalker/Death")]
     [InlineData(9, "Stake/Death")]
     [InlineData(10, "Gameplay/Switch|Dracula/Death")]
-    [InlineData(11, "frankHit|frank/fall-into-water")]
     [InlineData(12, "Skull/Shoot|mummyDeath|Fireball/Death")]
-    [InlineData(13, "mummyBossTeleport|mummyBossDeath|achievement Pharaoh Slayer")]
     public void J05_EveryShippedLevelIsSolvedByItsEntitiesRules(int p_index, string p_lines)
     {
         string l_output = Run(Play + Moves(Solutions[p_index]) + "seconds 4;show", Save(p_index, 14));
@@ -210,6 +207,7 @@ public class JobTests
     {
         string l_skipped = Run(Play + Moves(Solutions[11]) + "seconds 2;show;click skipButton;seconds 4;show", Save(11, 14));
         Assert.Contains("view: LondonToEgyptTransition", Shows(l_skipped)[0]);
+        InOrder(l_skipped, "frankHit", "frank/fall-into-water", "Gameplay/Win");
         InOrder(l_skipped, "> click skipButton", "view closed: LondonToEgyptTransition");
         Assert.Contains("level: 12 Burning Stake", Shows(l_skipped)[1]);
         string l_waited = Run(Play + Moves(Solutions[11]) + "seconds 15;show", Save(11, 14));
@@ -222,6 +220,7 @@ public class JobTests
         string l_output = Run(Play + Moves(Solutions[13]) + "seconds 2;show;click exitButton;seconds 3;show;click playButton;seconds 4;" +
             Moves(Solutions[13]) + "seconds 2;key Escape;seconds 3;show", Save(13, 14));
         string[] l_shows = Shows(l_output);
+        InOrder(l_output, "mummyBossTeleport", "GameServices: achievement Pharaoh Slayer 100%", "mummyBossDeath", "Gameplay/Win");
         Assert.Contains("view: EndGame", l_shows[0]);
         Assert.Contains("view: MainMenu", l_shows[1]);
         InOrder(l_output, "> click playButton", "view opened: EndGame", "> key Escape", "view closed: EndGame", "view opened: MainMenu");

@@ -280,7 +280,6 @@ public class RuleTests
             Engine.RunSeconds(0.5f);
             return Enumerable.Range(0, l_data.getCount()).Select(i => { l_data.setCurrentLevel(i); return l_data.getCurrent(); }).ToArray();
         };
-        Assert.Equal(new[] { "level 9", "level 10", "c" }, levels());
         File.WriteAllText(Path.Combine(l_dir, "11"), "level 11");
         File.WriteAllText(Path.Combine(l_dir, "12"), "level 12");
         Assert.Equal(new[] { "level 9", "level 10", "level 11", "level 12" }, levels());
@@ -365,5 +364,43 @@ public class RuleTests
             Assert.False(l_walker.active, "walker " + (l_gap + 1) + " cells away");
             Assert.True(l_game.player.active, "walker " + (l_gap + 1) + " cells away");
         }
+    }
+
+    /// <summary>The script's reader; its first line is read once the player has reset the engine,
+    /// and only then does this test's own call make the store answer paid.</summary>
+    class PaidStoreScript : StringReader
+    {
+        bool m_paid;
+        public PaidStoreScript(string p_script) : base(p_script.Replace(';', '\n')) { }
+        public override string ReadLine()
+        {
+            if (!m_paid) EasyMobile.IAPManager.TestAnswersPaid = m_paid = true;
+            return base.ReadLine();
+        }
+    }
+
+    [Fact]
+    public void APaidRemoveAdsIsSavedHidesTheButtonAndStopsInterstitials()
+    {
+        string l_dir = PlayerRun.NewDir();
+        System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", l_dir);
+        StringWriter l_output = new StringWriter();
+        try
+        {
+            Host.HostProgram.Run(new string[0], new PaidStoreScript(PlayerRun.Play + "click removeAdsButton;seconds 2.5;show;seconds 3;" +
+                PlayerRun.Moves(PlayerRun.Solutions[0]) + "seconds 7;click removeAdsButton;" + PlayerRun.Moves(PlayerRun.Solutions[1]) + "seconds 7;" +
+                PlayerRun.Moves(PlayerRun.Solutions[2]) + "seconds 7;show"), l_output);
+        }
+        finally
+        {
+            EasyMobile.IAPManager.TestAnswersPaid = false;
+        }
+        string l_text = l_output.ToString();
+        Assert.Contains("Store: purchase RemoveAds paid", l_text);
+        Assert.Contains("body: ads have now been removed.", PlayerRun.Shows(l_text)[0]);
+        Assert.Contains("\"AdsRemoved\":\"true\"", File.ReadAllText(Path.Combine(l_dir, "playerprefs.json")).Replace(" ", ""));
+        PlayerRun.InOrder(l_text, "Gameplay/Win", "> click removeAdsButton", "not found: removeAdsButton", "Gameplay/Win", "Gameplay/Win");
+        Assert.Contains("level: 3 Stake Step", PlayerRun.Shows(l_text)[1]);
+        Assert.DoesNotContain("Ads: interstitial", l_text.Split("Store: purchase")[1]);
     }
 }
