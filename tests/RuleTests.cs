@@ -262,27 +262,22 @@ public class RuleTests
     }
 
     [Fact]
-    public void StreamingLevelsOverrideOrReplaceInNaturalOrder()
+    public void StreamingLevelsReplaceInNaturalOrder()
     {
         Assert.Equal(new[] { "1.json", "2.json", "10.json", "a2", "a10" }, new[] { "10.json", "a10", "2.json", "a2", "1.json" }.CustomSort());
 
         Engine.Reset();
         string l_dir = PlayerRun.NewDir();
-        foreach (string l_file in new[] { "10", "9", ".8", "7.meta" }) File.WriteAllText(Path.Combine(l_dir, l_file), "level " + l_file);
+        foreach (string l_file in new[] { "10", "9", "12", "11", ".8", "7.meta" }) File.WriteAllText(Path.Combine(l_dir, l_file), "level " + l_file);
         File.WriteAllText(Path.Combine(l_dir, "notes.txt"), "none");
         Application.streamingAssetsPath = l_dir;
         LevelData l_data = new GameObject("levels").AddComponent<LevelData>();
         Host.Boot.set(l_data, "m_levels", new[] { "a", "b", "c" }.Select(t => new TextAsset(t)).ToList());
         l_data.m_loadLevelsFromStreamingAssets = true;
-        System.Func<string[]> levels = () =>
-        {
-            l_data.initialize();
-            Engine.RunSeconds(0.5f);
-            return Enumerable.Range(0, l_data.getCount()).Select(i => { l_data.setCurrentLevel(i); return l_data.getCurrent(); }).ToArray();
-        };
-        File.WriteAllText(Path.Combine(l_dir, "11"), "level 11");
-        File.WriteAllText(Path.Combine(l_dir, "12"), "level 12");
-        Assert.Equal(new[] { "level 9", "level 10", "level 11", "level 12" }, levels());
+        l_data.initialize();
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(new[] { "level 9", "level 10", "level 11", "level 12" },
+            Enumerable.Range(0, l_data.getCount()).Select(i => { l_data.setCurrentLevel(i); return l_data.getCurrent(); }));
     }
 
     [Fact]
