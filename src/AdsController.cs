@@ -35,19 +35,19 @@ public class AdsController : MonoBehaviour {
     }
 
     public void showRewardAd() {
-        // When no ad is ready nothing is raised, so a subscriber waits until its own cancel path
-        // runs.
+        // When no ad is ready, false is raised at once, so a subscriber takes its cancel path.
         if(Advertisement.IsReady("rewardedVideo")) {
             AdManager.ShowRewardedAd();
         } else {
             Debug.Log("No Ad to show!");
+            onRewardAdComplete(false);
         }
     }
 
     private void onRewardedAdComplete(RewardedAdNetwork p_network, AdLocation p_location) {
         // Granting a reward resets the interstitial counter.
         AdsManager.instance.ResetCounter();
-        // This raises only true; a false value comes from the revive cancel path instead.
+        // A finished ad raises true; false is raised by showRewardAd when no ad is ready.
         onRewardAdComplete(true);
     }
 }

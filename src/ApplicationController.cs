@@ -106,6 +106,9 @@ public class ApplicationController : MonoBehaviour {
             // does not define the first level as unlocked, then it will overwrite
             // the player data and set first level to unlocked.
             m_playerData.levelData[0].unlocked = true;
+
+            // A save with fewer entries than levels gets a locked entry for each missing level.
+            while(m_playerData.levelData.Count < m_levelData.getCount()) m_playerData.levelData.Add(new PlayerLevelData());
         } else {
             m_playerData = new PlayerData();
             m_playerData.currentLevel = 0;

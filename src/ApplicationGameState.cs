@@ -66,7 +66,9 @@ public class ApplicationGameState : ApplicationState {
         {
             if(m_gameController.isPaused())
             {
-                onResumeButton();
+                // Only an open pause menu is resumed; the revive menu, a share or a purchase keep
+                // their pause.
+                if(m_pauseMenu) onResumeButton();
             }
             else
             {

@@ -27,10 +27,11 @@ public class ApplicationMainMenuState : ApplicationState {
 
         var playerData = m_controller.playerData;
 
-        // An out-of-range currentLevel returns without a state change, and the menu view has
-        // already been closed above.
+        // The menu view has already been closed above, so an out-of-range currentLevel goes to
+        // level selection.
         if (playerData == null || playerData.levelData.Count <= playerData.currentLevel)
         {
+            m_controller.changeState(ApplicationStateDefinition.LEVEL_SELECTION);
 			return;
 		}
 

@@ -265,8 +265,7 @@ public class GameController : MonoBehaviour
             m_pyramidBackground.SetActive(true);
             m_pyramidBackgroundCameraAttachment.SetActive(true);
 
-            // This resizes the Victorian parallax sprite, not the pyramid one.
-            SpriteRenderer backgroundParallax = m_victorianParallax.GetComponent<SpriteRenderer>();
+            SpriteRenderer backgroundParallax = m_pyramidParallax.GetComponent<SpriteRenderer>();
             backgroundParallax.size = new Vector2(m_map.level.width + 2, backgroundParallax.size.y);
             m_cloud = m_pyramidClouds;
         }

@@ -90,9 +90,7 @@ public class GameServiceController : MonoBehaviour
 
     public void setMummyKillCountProgress()
     {
-        // This is compared against the vampire threshold of 100, not
-        // MACHETE_JIM_ZOMBIE_KILL_COUNT.
-        if (m_playerData.zombieKillCount >= VAN_HELSING_VAMPIRE_KILL_COUNT)
+        if (m_playerData.zombieKillCount >= MACHETE_JIM_ZOMBIE_KILL_COUNT)
         {
             GameServiceManager.ReportAchievementProgress("Mummy Slayer", 100);
         }

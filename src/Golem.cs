@@ -21,8 +21,8 @@ public class Golem : Character
 	public override void planMove()
 	{
 		float x = m_controller.player.position.x;
-		// The hero faces the golem (or stands on its column) so it does not move; otherwise the
-		// normal move runs only when fallCheck passes.
+		// The hero looks away from the golem (or stands on its column), so it patrols; while he
+		// faces it, only a fall runs, when fallCheck passes.
 		if ((position.x >= x && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= x && m_controller.player.looking.Equals(Vector2.right)))
 		{
 			killPatrol();
@@ -36,7 +36,8 @@ public class Golem : Character
 	public override void animate()
 	{
 		float x = m_controller.player.position.x;
-		// flag is true when the hero looks away; it then blinks when idle.
+		// flag is true while the hero faces the golem: it then blinks when idle, and it walks in
+		// the enemy move only while it patrols.
 		bool flag = !((position.x >= x && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= x && m_controller.player.looking.Equals(Vector2.right)));
 		if (m_stateController.current.Equals(GameStateDefinition.ENEMY_MOVE))
 		{

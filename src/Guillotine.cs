@@ -161,9 +161,9 @@ public class Guillotine : Character
 		{
 			m_bladeMoveTween.Kill(true);
 		}
-		m_map.removeEntity(0, this, m_bladePosition);
+		m_map.removeEntity(layer, this, m_bladePosition);
 		m_bladePosition = (Vector2)p_meta.values["bladePos"];
 		m_blade.position = m_bladePosition;
-		m_map.addEntity(0, this, m_bladePosition);
+		m_map.addEntity(layer, this, m_bladePosition);
 	}
 }

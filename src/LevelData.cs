@@ -64,6 +64,7 @@ public class LevelData : MonoBehaviour
             {
                 levelContents.Add(data.text);
             }
+            data.Dispose();
         }
         // A longer set replaces the list. A shorter one overwrites just the first entries and
         // keeps the remaining built-in levels.

@@ -38,8 +38,8 @@ public class LondonToEgyptTransition : View
     //Implemented Functions -----------------------------------------------------------------------
     public override void open()
     {
-        // Opening restarts the timer; m_finished is not reset here, so it stays true after a first
-        // run.
+        // Opening restarts the timer; ViewController instantiates the view on each open, so
+        // m_finished starts false.
         m_countDown     = true;
         m_animationTimer = 0.0f;
 

@@ -276,6 +276,9 @@ public class MainMenuView : View
                 m_confirmationPopup.open();
 
                 m_confirmationPopup.setBody("Exit Turn Undead?");
+                // Detached first, so an Escape while the popup is open does not add a second copy.
+                m_confirmationPopup.confirmAction -= exitApplication;
+                m_confirmationPopup.closeAction   -= removeConfirmationPopup;
                 m_confirmationPopup.confirmAction += exitApplication;
                 m_confirmationPopup.closeAction   += removeConfirmationPopup;
             }

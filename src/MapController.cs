@@ -322,9 +322,12 @@ public class MapController : MonoBehaviour
                 l_missile.id = p_id;
                 l_missile.looking = l_missile.direction = p_looking;
                 l_missile.applyLooking();
-                // Unlike the stake branch, Dictionary.Add throws if a fireball already sits in
-                // that cell.
-                m_map[ENEMY_MISSILE_LAYER].Add(p_position, l_missile);
+                // As with the stake, the fireball is registered in the layer only if its cell is
+                // free.
+                if (!m_map[ENEMY_MISSILE_LAYER].ContainsKey(p_position))
+                {
+                    m_map[ENEMY_MISSILE_LAYER].Add(p_position, l_missile);
+                }
                 enemyEntities.Add(l_missile);
             }
         }

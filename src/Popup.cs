@@ -42,7 +42,9 @@ public class Popup : View
                             m_content.GetComponent<CanvasGroup>(),
                             m_background);
         
-        // Either button may be left unassigned; each is wired only if present.
+        // Either button may be left unassigned; each is wired only if present. Listeners left by a
+        // close without a button are removed first, so a reopen wires each button once.
+        removeListeners();
         if(m_closeButton)
         {
             m_closeButton.onClick.AddListener(onCloseButton);

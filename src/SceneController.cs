@@ -43,7 +43,7 @@ public class SceneController : MonoBehaviour
         // Runs after the unload so assets from the old scene can be freed before the next scene
         // loads.
         System.GC.Collect();
-        Resources.UnloadUnusedAssets();
+        yield return Resources.UnloadUnusedAssets();
 
         if(m_sceneUnloaded != null)
         {

@@ -24,7 +24,7 @@ public class JobTests
         string l_dir = NewDir();
         string l_output = Run(Menu + "click settingsButton;toggle musicToggle;click restoreButton;seconds 5;click ralnozoPrivacy;click ralnozoButton;" +
             "key Escape;seconds 1;click gameServicesButton;click achievementsButton;click signOutButton;key Escape;seconds 1;" +
-            "key Escape;click closeButton;seconds 1;show;key Escape;click confirmButton", l_dir, "IPhonePlayer");
+            "key Escape;click closeButton;seconds 1;show;key Escape;seconds 1;key Escape;click confirmButton", l_dir, "IPhonePlayer");
         InOrder(l_output, "> click restoreButton", "Store: restore purchases", "> seconds 5", "view closed: Popup",
             "GameServices: achievement Thanks for Caring! 100%", "OpenURL http://www.ralnozo.example/privacy/", "OpenURL http://www.ralnozo.example/",
             // the first Escape closed the settings, so the second closes the services menu, the third asks to exit
@@ -32,8 +32,16 @@ public class JobTests
             "GameServices: sign out", "> key Escape", "view closed: GameServiceMenu", "> key Escape", "> click closeButton", "> show",
             "> key Escape", "> click confirmButton", "Quit");
         Assert.DoesNotContain("Exit Turn Undead?", Shows(l_output)[0]);
+        // a second Escape while the exit popup is open, then one confirmation: one quit
+        Assert.Single(l_output.Split('\n'), l => l == "Quit");
         Assert.False(SavedData(l_dir).GetProperty("playMusic").GetBoolean());
         Assert.True(SavedData(l_dir).GetProperty("playSound").GetBoolean());
+        // a save with fewer level entries than levels and its current level past them: play goes to level selection
+        string l_short = Run(Menu + "click playButton;seconds 3;show", Save(13, 2, null, "", 12));
+        Assert.Contains("view: LevelSelection", Shows(l_short)[0]);
+        Assert.Contains("scene: LevelSelection", Shows(l_short)[0]);
+        Assert.Contains("lock: shown", Shows(l_short)[0]);
+        Assert.DoesNotContain("Exception", l_short);
     }
 
     [Fact]
@@ -157,9 +165,12 @@ public class JobTests
     [Fact]
     public void J09_FailureOffersAReviveOrARestart()
     {
-        string l_output = Run(Play + "swipe right;seconds 1;swipe right;seconds 3;show;click reviveButton;seconds 2;show;swipe right;seconds 3;click quitButton;seconds 4;show", Save(1, 2));
+        // the pause menu opened and closed first; an Escape under the revive menu keeps the game paused
+        string l_output = Run(Play + "key Escape;key Escape;seconds 1;swipe right;seconds 1;swipe right;seconds 3;key Escape;seconds 1;show;click reviveButton;seconds 2;show;" +
+            "swipe right;seconds 3;click quitButton;seconds 4;show", Save(1, 2));
         string[] l_shows = Shows(l_output);
         Assert.Contains("view: ReviveMenu", l_shows[0]);
+        Assert.Contains("state: PAUSE", l_shows[0]);
         Assert.Contains("player: (3,3) dead", l_shows[0]);
         InOrder(l_output, "> click reviveButton", "Ads: rewarded ad watched", "Audio: play Gameplay/Revive", "view closed: ReviveMenu");
         Assert.Contains("player: (2,3) alive", l_shows[1]);
@@ -257,7 +268,7 @@ public class JobTests
     {
         string l_output = Run(Play + "swipe right;seconds 1;click undoButton;seconds 1;swipe right;seconds 1;swipe right;seconds 3;click reviveButton;seconds 2;" +
             Moves("tap;swipe right*7;swipe up*2;swipe right") + "seconds 3",
-            Save(1, 2, null, "\"vampireKillCount\":99,\"zombieKillCount\":100,\"headWalkStepCount\":50,"));
+            Save(1, 2, null, "\"vampireKillCount\":99,\"zombieKillCount\":200,\"headWalkStepCount\":50,"));
         InOrder(l_output, "Audio: play gameplayMusic", "Audio: play Hunter/Step volume 1", "GameServices: achievement Undo 100%", "Audio: play Gameplay/Undo",
             "GameServices: achievement Revive 100%", "GameServices: achievement Slay 100 Vampires 100%", "Audio: play Gameplay/Win");
         InOrder(l_output, "Audio: play Gameplay/Win", "GameServices: achievement Mummy Slayer 100%", "GameServices: achievement Slay 100 Vampires 100%",

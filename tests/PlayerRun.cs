@@ -48,10 +48,11 @@ static class PlayerRun
     }
 
     /// <summary>A save folder whose player data is at p_current, with the first p_unlocked levels
-    /// unlocked and the crosses of the levels p_cross names collected; p_extra adds fields.</summary>
-    public static string Save(int p_current, int p_unlocked, Func<int, bool> p_cross = null, string p_extra = "")
+    /// unlocked and the crosses of the levels p_cross names collected; p_extra adds fields; p_count
+    /// level entries.</summary>
+    public static string Save(int p_current, int p_unlocked, Func<int, bool> p_cross = null, string p_extra = "", int p_count = 14)
     {
-        string l_levels = string.Join(",", Enumerable.Range(0, 14).Select(i => "{\"crossCollected\":" +
+        string l_levels = string.Join(",", Enumerable.Range(0, p_count).Select(i => "{\"crossCollected\":" +
             (p_cross != null && p_cross(i) ? "true" : "false") + ",\"unlocked\":" + (i < p_unlocked ? "true" : "false") + "}"));
         string l_data = "{\"playMusic\":true,\"playSound\":true," + p_extra + "\"currentLevel\":" + p_current + ",\"levelData\":[" + l_levels + "]}";
         string l_dir = NewDir();

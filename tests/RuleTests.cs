@@ -108,16 +108,22 @@ public class RuleTests
     [Fact]
     public void UndoRestoresTheMetasAndRemovesEntitiesCreatedSinceThePoint()
     {
-        GameController l_game = PlayerRun.Boot(PlayerRun.ProbeLevel);
+        // The probe level with a guillotine at (10, 7), over an open column.
+        GameController l_game = PlayerRun.Boot(PlayerRun.ProbeLevel.Replace("-:61,PlayerMC", "-:22,GuillotineMC,-:38,PlayerMC"));
         MapController l_map = l_game.map;
         Player l_player = l_game.player;
         Vector2 l_start = l_player.position;
         Walker l_before = l_map.createWalker(new Vector2(8, 3), 1);
         l_map.entityCollisionCheck(new List<Entity>());
+        // The blade two cells down when the point is made, three when it is undone.
+        Guillotine l_guillotine = (Guillotine)l_map.getEntity(MapController.ENTITY_LAYER, new Vector2(10, 7));
+        l_guillotine.planMove();
+        l_guillotine.planMove();
         int l_points = l_map.getUndoCount();
         int l_phase = Character.playerWalkPhase;
 
         l_map.createUndoPoint();
+        l_guillotine.planMove();
         Walker l_after = l_map.createWalker(new Vector2(6, 3), 1);
         l_map.entityCollisionCheck(new List<Entity>());
         l_map.move(MapController.ENTITY_LAYER, l_player, Vector2.right);
@@ -134,6 +140,9 @@ public class RuleTests
         Assert.Contains(l_before, l_map.enemyEntities);
         Assert.DoesNotContain(l_after, l_map.enemyEntities);
         Assert.Null(l_map.getEntity(MapController.ENTITY_LAYER, new Vector2(6, 3)));
+        Assert.Same(l_guillotine, l_map.getEntity(MapController.ENTITY_LAYER, new Vector2(10, 5)));
+        Assert.Null(l_map.getEntity(MapController.PHYSICS_LAYER, new Vector2(10, 5)));
+        Assert.Null(l_map.getEntity(MapController.ENTITY_LAYER, new Vector2(10, 4)));
         Engine.RunSeconds(1);
         Assert.True(l_after == null);
         Assert.False(l_before == null);
@@ -181,6 +190,9 @@ public class RuleTests
         Missile l_fireball = Assert.Single(l_map.enemyEntities.OfType<Missile>());
         Assert.Equal(Vector2.down, l_fireball.direction);
         Assert.Equal(2, field<int>(l_block, "m_count"));
+        // A fireball fired into a cell that holds one already leaves that one in the cell.
+        Assert.NotNull(l_map.createMissile(1, l_fireball.position, Vector2.down, 2));
+        Assert.Same(l_fireball, l_map.getEntity(MapController.ENEMY_MISSILE_LAYER, l_fireball.position));
     }
 
     [Fact]
@@ -305,8 +317,12 @@ public class RuleTests
         l_service.setVampireKillCountProgress();
         l_app.playerData.vampireKillCount = 100;
         l_service.setVampireKillCountProgress();
+        l_app.playerData.zombieKillCount = 199;
+        l_service.setMummyKillCountProgress();
+        l_app.playerData.zombieKillCount = 200;
+        l_service.setMummyKillCountProgress();
         string[] l_reports = l_output.ToString().Split('\n').Where(l => l.StartsWith("GameServices: achievement ")).ToArray();
-        Assert.Equal(new[] { "Undo", "Revive", "Share", "Pharaoh Slayer", "Thanks for Caring!", "All Crosses", "Slay 100 Vampires" }.Select(a => "GameServices: achievement " + a + " 100%"),
+        Assert.Equal(new[] { "Undo", "Revive", "Share", "Pharaoh Slayer", "Thanks for Caring!", "All Crosses", "Slay 100 Vampires", "Mummy Slayer" }.Select(a => "GameServices: achievement " + a + " 100%"),
             l_reports.Select(l => l.TrimEnd('\r')));
 
         l_output = new StringWriter();
@@ -362,14 +378,15 @@ public class RuleTests
     }
 
     /// <summary>The script's reader; its first line is read once the player has reset the engine,
-    /// and only then does this test's own call make the store answer paid.</summary>
-    class PaidStoreScript : StringReader
+    /// and only then does the test's own p_first run (the store made to answer paid, say).</summary>
+    class AfterResetScript : StringReader
     {
-        bool m_paid;
-        public PaidStoreScript(string p_script) : base(p_script.Replace(';', '\n')) { }
+        System.Action m_first;
+        public AfterResetScript(string p_script, System.Action p_first) : base(p_script.Replace(';', '\n')) { m_first = p_first; }
         public override string ReadLine()
         {
-            if (!m_paid) EasyMobile.IAPManager.TestAnswersPaid = m_paid = true;
+            m_first?.Invoke();
+            m_first = null;
             return base.ReadLine();
         }
     }
@@ -382,9 +399,9 @@ public class RuleTests
         StringWriter l_output = new StringWriter();
         try
         {
-            Host.HostProgram.Run(new string[0], new PaidStoreScript(PlayerRun.Play + "click removeAdsButton;seconds 2.5;show;seconds 3;" +
+            Host.HostProgram.Run(new string[0], new AfterResetScript(PlayerRun.Play + "click removeAdsButton;seconds 2.5;show;seconds 3;" +
                 PlayerRun.Moves(PlayerRun.Solutions[0]) + "seconds 7;click removeAdsButton;" + PlayerRun.Moves(PlayerRun.Solutions[1]) + "seconds 7;" +
-                PlayerRun.Moves(PlayerRun.Solutions[2]) + "seconds 7;show"), l_output);
+                PlayerRun.Moves(PlayerRun.Solutions[2]) + "seconds 7;show", () => EasyMobile.IAPManager.TestAnswersPaid = true), l_output);
         }
         finally
         {
@@ -397,5 +414,42 @@ public class RuleTests
         PlayerRun.InOrder(l_text, "Gameplay/Win", "> click removeAdsButton", "not found: removeAdsButton", "Gameplay/Win", "Gameplay/Win");
         Assert.Contains("level: 3 Stake Step", PlayerRun.Shows(l_text)[1]);
         Assert.DoesNotContain("Ads: interstitial", l_text.Split("Store: purchase")[1]);
+    }
+
+    [Fact]
+    public void AReviveWithNoRewardedAdReadyRestartsTheLevel()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", PlayerRun.Save(1, 2));
+        StringWriter l_output = new StringWriter();
+        Host.HostProgram.Run(new string[0], new AfterResetScript(PlayerRun.Play + "swipe right;seconds 1;swipe right;seconds 3;click reviveButton;seconds 4;show",
+            () => typeof(UnityEngine.Advertisements.Advertisement).GetField("s_initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false)), l_output);
+        string l_text = l_output.ToString();
+        PlayerRun.InOrder(l_text, "> click reviveButton", "Log: No Ad to show!", "view closed: ReviveMenu", "view opened: GameHud");
+        string l_show = PlayerRun.Shows(l_text)[0];
+        Assert.Contains("state: IDLE", l_show);
+        Assert.Contains("player: (1,3) alive", l_show);
+        Assert.Contains("undo: 0", l_show);
+    }
+
+    [Fact]
+    public void APyramidLevelSizesThePyramidParallaxToTheLevel()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", PlayerRun.Save(12, 14));
+        Host.HostProgram.Run(new string[0], new StringReader(PlayerRun.Play.Replace(';', '\n')), new StringWriter());
+        GameController l_game = Object.FindObjectOfType<GameController>();
+        Assert.True(l_game.m_pyramidBackground.activeSelf);
+        Assert.Equal((float)(l_game.map.level.width + 2), l_game.m_pyramidParallax.GetComponent<SpriteRenderer>().size.x);
+    }
+
+    [Fact]
+    public void TheExitPopupOpenedTwiceRunsOneCallbackAClick()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", PlayerRun.NewDir());
+        Host.HostProgram.Run(new string[0], new StringReader((PlayerRun.Menu + "key Escape;seconds 1;key Escape").Replace(';', '\n')), new StringWriter());
+        Popup l_popup = field<Popup>(Object.FindObjectOfType<MainMenuView>(), "m_confirmationPopup");
+        int l_closes = 0;
+        l_popup.closeAction += () => l_closes++;
+        field<UnityEngine.UI.Button>(l_popup, "m_closeButton").onClick.Invoke();
+        Assert.Equal(1, l_closes);
     }
 }

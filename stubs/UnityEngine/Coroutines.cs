@@ -96,7 +96,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads file:// (or plain path) URLs synchronously; done at once, with text or error.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         public string text { get; private set; }
         public string error { get; private set; }
@@ -113,5 +113,8 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting { get { return false; } }
+
+        /// <summary>Releases the text read, as the engine frees the request's buffers.</summary>
+        public void Dispose() { text = error = null; }
     }
 }
