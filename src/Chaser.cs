@@ -57,7 +57,7 @@ public class Chaser : Character
 
 		if(!direction.Equals(Vector2.zero))
 		{
-			Entity l_entity = m_map.getEntity(Map.MOVE, position + direction);
+			Entity l_entity = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
 
 			// Stepping onto the hero's tile kills instead of moving, so the chaser never shares a
 			// tile with the hero.
@@ -153,7 +153,7 @@ public class Chaser : Character
 
 					// The cost test doubles as the visited check: a cell already given a step is
 					// never queued again. Tiles holding a movable entity block the path.
-					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(Map.WALL, l_node, TILE_BLOCK) && !m_map.getEntity(Map.MOVE, l_node))
+					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, l_node, TILE_BLOCK) && !m_map.getEntity(MapController.ENTITY_LAYER, l_node))
 					{
 						l_queue.Enqueue(l_node);
 						m_nodes[(int)l_node.y, (int)l_node.x] = l_currentStep + 1;
@@ -165,7 +165,7 @@ public class Chaser : Character
 				{
 					Vector2 l_node = new Vector2(l_current.x + 1, l_current.y);
 
-					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(Map.WALL, l_node, TILE_BLOCK) && !m_map.getEntity(Map.MOVE, l_node))
+					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, l_node, TILE_BLOCK) && !m_map.getEntity(MapController.ENTITY_LAYER, l_node))
 					{
 						l_queue.Enqueue(l_node);
 						m_nodes[(int)l_node.y, (int)l_node.x] = l_currentStep + 1;
@@ -179,7 +179,7 @@ public class Chaser : Character
 
 					// Entering a cell downward also treats DOWN_TILE_BLOCK tiles as walls, so
 					// those tiles are only passable from the side or from below.
-					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(Map.WALL, l_node, TILE_BLOCK | DOWN_TILE_BLOCK) && !m_map.getEntity(Map.MOVE, l_node))
+					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, l_node, TILE_BLOCK | DOWN_TILE_BLOCK) && !m_map.getEntity(MapController.ENTITY_LAYER, l_node))
 					{
 						l_queue.Enqueue(l_node);
 						m_nodes[(int)l_node.y, (int)l_node.x] = l_currentStep + 1;
@@ -191,7 +191,7 @@ public class Chaser : Character
 				{
 					Vector2 l_node = new Vector2(l_current.x - 1, l_current.y);
 
-					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(Map.WALL, l_node, TILE_BLOCK) && !m_map.getEntity(Map.MOVE, l_node))
+					if(m_nodes[(int)l_node.y, (int)l_node.x] == PATH_WALL && !m_map.isEntity(MapController.PHYSICS_LAYER, l_node, TILE_BLOCK) && !m_map.getEntity(MapController.ENTITY_LAYER, l_node))
 					{
 						l_queue.Enqueue(l_node);
 						m_nodes[(int)l_node.y, (int)l_node.x] = l_currentStep + 1;

@@ -39,9 +39,9 @@ public class Crate : Entity
 	{
 		// Stepping onto fire puts the fire out. Only a FIRE-material entity sets this wooden crate
 		// alight.
-		if(m_map.hasEntity(Map.FIRE, position))
+		if(m_map.hasEntity(MapController.ENEMY_MISSILE_LAYER, position))
 		{
-			Entity l_fire = m_map.getEntity(Map.FIRE, position);
+			Entity l_fire = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position);
 
 			if(l_fire.material == EntityMaterial.FIRE)
 			{
@@ -61,13 +61,13 @@ public class Crate : Entity
 		Vector2 l_statuePosition = position;
 		Vector2 l_playerPosition = l_player.position;
 
-		m_map.removeEntity(Map.MOVE, this);
-		m_map.removeEntity(Map.MOVE, l_player);
+		m_map.removeEntity(MapController.ENTITY_LAYER, this);
+		m_map.removeEntity(MapController.ENTITY_LAYER, l_player);
 
 		// Map occupancy is swapped right away. Logical and world positions swap only in the
 		// callback, once the animation has played.
-		m_map.addEntity(Map.MOVE, l_player, l_statuePosition);
-		m_map.addEntity(Map.MOVE, this, l_playerPosition); 
+		m_map.addEntity(MapController.ENTITY_LAYER, l_player, l_statuePosition);
+		m_map.addEntity(MapController.ENTITY_LAYER, this, l_playerPosition); 
 
 		m_animator.PlayWithCallBack("break", (x, y) => {
 			

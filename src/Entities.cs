@@ -10,7 +10,7 @@ public class Entities
     /// </summary>
     public const int CRATE = 2;
     /// <summary>
-    /// Same bit as the walkers (Entity.ID_WALKER), which Player.checkForHeadStep counts.
+    /// The walkers' bit, which Player.checkForHeadStep counts.
     /// </summary>
     public const int PATROLLER = 4;
     public const int EXIT = 0x80;

@@ -26,13 +26,7 @@ public class Entity : MonoBehaviour
 
 	public const int PLAYER = 1;
 	public const int ENEMY = 2;
-	public const int ID_WALKER = Entities.PATROLLER;
-	public const int ID_CHARACTER = Entities.PLAYER;
 	public const int ID_HOLE = 0x10000;
-	public const int TEAM_1 = ENEMY;
-	public const int LAYER_PLAYER = MapController.ENTITY_LAYER;
-	public const int LAYER_ENTITY = MapController.PHYSICS_LAYER;
-	public const int LAYER_ENEMY = MapController.PLAYER_MISSILE_LAYER;
 	
 	public int id {get; set;}
 	public Vector2 position {get; set;}
@@ -140,25 +134,25 @@ public class Entity : MonoBehaviour
 		{
 			Entity l_entity = null;
 
-			l_entity = m_map.getEntity(Map.WALL, p_position);
+			l_entity = m_map.getEntity(MapController.PHYSICS_LAYER, p_position);
 			if(l_entity != null && l_entity != this && l_entity.material == EntityMaterial.WOOD)
 			{
 				l_entity.m_isOnFire = true;
 			}
 
-			l_entity = m_map.getEntity(Map.MOVE, p_position);
+			l_entity = m_map.getEntity(MapController.ENTITY_LAYER, p_position);
 			if(l_entity != null && l_entity != this && l_entity.material == EntityMaterial.WOOD)
 			{
 				l_entity.m_isOnFire = true;
 			}
 
-			l_entity = m_map.getEntity(Map.ENEMY, p_position);
+			l_entity = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, p_position);
 			if(l_entity != null && l_entity != this && l_entity.material == EntityMaterial.WOOD)
 			{
 				l_entity.m_isOnFire = true;
 			}
 
-			l_entity = m_map.getEntity(Map.FIRE, p_position);
+			l_entity = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, p_position);
 			if(l_entity != null && l_entity != this && l_entity.material == EntityMaterial.WOOD)
 			{
 				l_entity.m_isOnFire = true;
@@ -242,7 +236,7 @@ public class Entity : MonoBehaviour
 
 		if(falls && direction.Equals(Vector2.down))
 		{
-			if(!m_map.canFall(position, (this is Player && active), true) && !(this is Player && m_map.containsObject(Map.WALL, position, Tile.FIRE)))
+			if(!m_map.canFall(position, (this is Player && active), true) && !(this is Player && m_map.containsObject(MapController.PHYSICS_LAYER, position, Tile.FIRE)))
 			{
 				AudioManager.Instance.playDistanceSound("Hunter/Land", m_controller.player.position, position, 1);
 			}
@@ -275,7 +269,7 @@ public class Entity : MonoBehaviour
 			// it.
 			if(p_direction.Equals(Vector2.right) || p_direction.Equals(Vector2.left))
 			{
-				Entity l_entity = m_map.getEntity(Map.MOVE, position + p_direction + Vector2.down);
+				Entity l_entity = m_map.getEntity(MapController.ENTITY_LAYER, position + p_direction + Vector2.down);
 				if(!(l_entity is Quicksand))
 				{
 					m_sinkLevel = 0;
@@ -313,42 +307,42 @@ public class Entity : MonoBehaviour
 
 	protected virtual void checkForDoor()
 	{
-		if(layer == Map.MOVE && (id & (Entities.PLAYER | Entities.CRATE)) != 0)
+		if(layer == MapController.ENTITY_LAYER && (id & (Entities.PLAYER | Entities.CRATE)) != 0)
 		{
 			Door l_door = null;
 
-			if(id.Equals(Entities.PLAYER)  && direction.Equals(Vector2.right)  && m_map.containsObject(Map.WALL, position,  Tile.DOOR_LEFT))
+			if(id.Equals(Entities.PLAYER)  && direction.Equals(Vector2.right)  && m_map.containsObject(MapController.PHYSICS_LAYER, position,  Tile.DOOR_LEFT))
 			{
-				l_door = m_map.getEntity(Map.WALL, position) as Door;
+				l_door = m_map.getEntity(MapController.PHYSICS_LAYER, position) as Door;
 
 				// For the hero on an open door's tile, the push happens unless both horizontal
 				// neighbours hold movers while the hero stands on the door's own row.
 				if(l_door.position.y != position.y ||
-					!m_map.hasEntity(Map.MOVE, position + Vector2.right) ||
-					l_door.position.y == position.y - 1 || !m_map.hasEntity(Map.MOVE, position + Vector2.left))
+					!m_map.hasEntity(MapController.ENTITY_LAYER, position + Vector2.right) ||
+					l_door.position.y == position.y - 1 || !m_map.hasEntity(MapController.ENTITY_LAYER, position + Vector2.left))
 				{
 					l_door.push(direction);
 				}
 			}
-			else if(id.Equals(Entities.PLAYER) && direction.Equals(Vector2.left) && m_map.containsObject(Map.WALL, position, Tile.DOOR_RIGHT))
+			else if(id.Equals(Entities.PLAYER) && direction.Equals(Vector2.left) && m_map.containsObject(MapController.PHYSICS_LAYER, position, Tile.DOOR_RIGHT))
 			{
-				l_door = m_map.getEntity(Map.WALL, position) as Door;
+				l_door = m_map.getEntity(MapController.PHYSICS_LAYER, position) as Door;
 
 				if(l_door.position.y != position.y ||
-					!m_map.hasEntity(Map.MOVE, position + Vector2.right) ||
-					l_door.position.y == position.y - 1 || !m_map.hasEntity(Map.MOVE, position + Vector2.left))
+					!m_map.hasEntity(MapController.ENTITY_LAYER, position + Vector2.right) ||
+					l_door.position.y == position.y - 1 || !m_map.hasEntity(MapController.ENTITY_LAYER, position + Vector2.left))
 				{
 					l_door.push(direction);
 				}
 			}
-			else if(direction.Equals(Vector2.right) && m_map.containsObject(Map.WALL, position + Vector2.right, Tile.DOOR_CLOSED))
+			else if(direction.Equals(Vector2.right) && m_map.containsObject(MapController.PHYSICS_LAYER, position + Vector2.right, Tile.DOOR_CLOSED))
 			{
-				l_door = m_map.getEntity(Map.WALL, position + Vector2.right) as Door;
+				l_door = m_map.getEntity(MapController.PHYSICS_LAYER, position + Vector2.right) as Door;
 				l_door.push(direction);
 			}
-			else if(direction.Equals(Vector2.left) && m_map.containsObject(Map.WALL, position + Vector2.left, Tile.DOOR_CLOSED))
+			else if(direction.Equals(Vector2.left) && m_map.containsObject(MapController.PHYSICS_LAYER, position + Vector2.left, Tile.DOOR_CLOSED))
 			{
-				l_door = m_map.getEntity(Map.WALL, position + Vector2.left) as Door;
+				l_door = m_map.getEntity(MapController.PHYSICS_LAYER, position + Vector2.left) as Door;
 				l_door.push(direction);
 			}
 		}

@@ -53,9 +53,9 @@ public class IdleState : GameState
             Character enemyCharacter = null;
             // Only a sideways blocked move can push a crate or run into an enemy.
             if(!move && ((inputCode & (SwipeDirection.LEFT | SwipeDirection.RIGHT)) != 0)) {
-                if(m_map.hasEntity(Entity.LAYER_PLAYER, m_player.position + m_player.direction)) {
+                if(m_map.hasEntity(MapController.ENTITY_LAYER, m_player.position + m_player.direction)) {
                     //check what type of entity
-                    Entity e = m_map.getEntity(Entity.LAYER_PLAYER, m_player.position + m_player.direction);
+                    Entity e = m_map.getEntity(MapController.ENTITY_LAYER, m_player.position + m_player.direction);
                     if(e is Crate) {
                         crate = e as Crate;
                     } else if(e is Character) {
@@ -105,7 +105,7 @@ public class IdleState : GameState
                 }
                 // An upward move out of a cell holding 0x0002 plays the step sound instead of the
                 // jump sound.
-                if(m_player.direction.Equals(Vector2.up) && !m_map.containsObject(Entity.LAYER_ENTITY, lastPosition, 0x0002)) {
+                if(m_player.direction.Equals(Vector2.up) && !m_map.containsObject(MapController.PHYSICS_LAYER, lastPosition, 0x0002)) {
                     SingletonBehaviour<AudioManager>.Instance.play("Hunter/Jump");
                 } else if(crate) {
                     SingletonBehaviour<AudioManager>.Instance.play("Crate/Move");

@@ -71,14 +71,14 @@ public class Skeleton : Character
 			return;
 		} else {
 			//Check if any player entity is in our looking direction, if so, the skeleton attacks
-			Entity player = m_map.getEntity(Entity.LAYER_PLAYER, position + looking);
-			// A character in the player layer one cell ahead is killed before any move is tried.
-			if(player != null && ((player.id & Entity.ID_CHARACTER) != 0) && canKillPlayer()) {
+			Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + looking);
+			// A character in the entity layer one cell ahead is killed before any move is tried.
+			if(player != null && ((player.id & Entities.PLAYER) != 0) && canKillPlayer()) {
 				setKilledPlayer();
 				m_controller.player.hit();
 				direction = Vector2.zero;
 				return;
-			} else if(!canKillPlayer() && player != null && ((player.id & Entity.ID_CHARACTER) != 0)) {
+			} else if(!canKillPlayer() && player != null && ((player.id & Entities.PLAYER) != 0)) {
 				direction = looking;
 			} else if(m_map.canMove(this, looking)) {
 				direction = looking;
@@ -180,7 +180,7 @@ public class Skeleton : Character
 				breakX = true;
 				break;
 			}
-			Entity testEntity = m_map.getEntity(Entity.LAYER_ENTITY, testPoint);
+			Entity testEntity = m_map.getEntity(MapController.PHYSICS_LAYER, testPoint);
 			if(testEntity == null) {
 				potentialFall++;
 			} else {
@@ -203,7 +203,7 @@ public class Skeleton : Character
 				y = -1f;
 				breakY = true;
 			}
-			Entity testEntity = m_map.getEntity(Entity.LAYER_ENTITY, testPoint);
+			Entity testEntity = m_map.getEntity(MapController.PHYSICS_LAYER, testPoint);
 			if(testEntity != null) {
 				y = testPoint.y + 1f;
 				breakY = true;

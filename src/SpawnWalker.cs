@@ -12,9 +12,9 @@ public class SpawnWalker : Entity
         base.initialize(p_controller, p_layer);
         id = 0x0400;
 
-        layer = Entity.LAYER_ENTITY;
+        layer = MapController.PHYSICS_LAYER;
         m_spawning = false;
-        team = Entity.TEAM_1;
+        team = Entity.ENEMY;
         setRenderOrder(6);
     }
 
@@ -25,11 +25,11 @@ public class SpawnWalker : Entity
         }
         if(m_spawning) {
             //if a walker can be spawned:
-            Entity playerEntity = m_map.getEntity(Entity.LAYER_PLAYER, position);
-            Entity map = m_map.getEntity(Entity.LAYER_ENEMY, position);
-            // The walker appears only once neither the player layer nor the enemy layer holds
+            Entity playerEntity = m_map.getEntity(MapController.ENTITY_LAYER, position);
+            Entity stake = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position);
+            // The walker appears only once neither the entity layer nor the stake layer holds
             // anything on this cell.
-            if(playerEntity == null && map == null) {
+            if(playerEntity == null && stake == null) {
                 //Determine which side to spawn from
                 int side = -1;
                 if(m_controller.player.position.x > this.position.x) {
@@ -42,8 +42,8 @@ public class SpawnWalker : Entity
             }
             return;
         }
-        Entity e = m_map.getEntity(Entity.LAYER_PLAYER, position);
-        if(e != null && ((e.id & Entity.ID_CHARACTER) != 0)) {
+        Entity e = m_map.getEntity(MapController.ENTITY_LAYER, position);
+        if(e != null && ((e.id & Entities.PLAYER) != 0)) {
             m_spawning = true;
             m_animator.Play("OPEN");
             SingletonBehaviour<AudioManager>.Instance.play("Vampire/Spawn");

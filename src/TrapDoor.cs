@@ -16,7 +16,7 @@ public class TrapDoor : Entity
     public override void initialize(GameController p_controller, int p_layer) {
         base.initialize(p_controller, p_layer);
         id = 0x20;
-        layer = Entity.LAYER_ENTITY;
+        layer = MapController.PHYSICS_LAYER;
         setRenderOrder(6);
     }
 
@@ -27,7 +27,7 @@ public class TrapDoor : Entity
     }
 
     public override void checkCollision(bool init=false) {
-        // Switches opened by stakes look at the enemy layer; the rest look at the player layer.
+        // Switches opened by stakes look at the stake layer; the rest look at the entity layer.
         if(m_switch.openWithStakes) {
             checkCollisionWithStake();
         } else {
@@ -38,7 +38,7 @@ public class TrapDoor : Entity
     public void checkCollisionWithPlayer() {
         // Any player-layer entity on the switch holds the door open; leaving it closes the door
         // again.
-        Entity e = m_map.getEntity(Entity.LAYER_PLAYER, m_switchPos);
+        Entity e = m_map.getEntity(MapController.ENTITY_LAYER, m_switchPos);
         if(null != e) {
             if(!m_open) {
                 m_open = true;
@@ -62,7 +62,7 @@ public class TrapDoor : Entity
     }
 
     public void checkCollisionWithStake() {
-        Entity e = m_map.getEntity(Entity.LAYER_ENEMY, m_switchPos);
+        Entity e = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, m_switchPos);
         // A stake-opened door never closes again, because this branch has no else.
         if(null != e) {
             if(!m_open) {

@@ -32,7 +32,7 @@ public class VampireBride : Character
         base.initialize(p_controller, p_layer);
         id = 0x0400;
         patrolling = true;
-        team = Entity.TEAM_1;
+        team = Entity.ENEMY;
         indestructible = true;
         m_animator.Play("idle2");
 
@@ -53,8 +53,8 @@ public class VampireBride : Character
         //Check if player died
         if(!direction.Equals(Vector2.zero)) {
             // If the next cell holds a character, the bride kills it instead of moving.
-            Entity player = m_map.getEntity(Entity.LAYER_PLAYER, position + direction);
-            if(player != null && ((player.id & Entity.ID_CHARACTER) != 0)) {
+            Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
+            if(player != null && ((player.id & Entities.PLAYER) != 0)) {
                 setKilledPlayer();
                 m_controller.player.hit();
                 return;
@@ -75,9 +75,9 @@ public class VampireBride : Character
                 death();
             }
         }
-        Character player = m_map.getEntity(Entity.LAYER_PLAYER, position + Vector2.up) as Character;
+        Character player = m_map.getEntity(MapController.ENTITY_LAYER, position + Vector2.up) as Character;
         // A player directly on top of her dies, unless an entity with 0x0002 is also on that cell.
-        if(player != null && player is Player && !m_map.containsObject(Entity.LAYER_ENTITY, position + Vector2.up, 0x0002)) {
+        if(player != null && player is Player && !m_map.containsObject(MapController.PHYSICS_LAYER, position + Vector2.up, 0x0002)) {
             player.death();
         }
     }
@@ -119,8 +119,8 @@ public class VampireBride : Character
             }
 
             testPoint += Vector2.down;
-            Entity e = m_map.getEntity(Entity.LAYER_PLAYER, testPoint);
-            Entity m = m_map.getEntity(Entity.LAYER_ENTITY, testPoint);
+            Entity e = m_map.getEntity(MapController.ENTITY_LAYER, testPoint);
+            Entity m = m_map.getEntity(MapController.PHYSICS_LAYER, testPoint);
             if(m == null && e == null) {
                 count++;
             } else {
@@ -170,8 +170,8 @@ public class VampireBride : Character
                     Vector2 searchPoint = new Vector2(testPoint.x, testPoint.y - 1);
 
                     if(m_nodes[(int)searchPoint.y, (int)searchPoint.x] == PATH_WALL
-                        && !m_map.isEntity(Entity.LAYER_ENTITY, searchPoint, TILE_BLOCK)
-                        && m_map.getEntity(Entity.LAYER_PLAYER, searchPoint) == null) {
+                        && !m_map.isEntity(MapController.PHYSICS_LAYER, searchPoint, TILE_BLOCK)
+                        && m_map.getEntity(MapController.ENTITY_LAYER, searchPoint) == null) {
 
                         bfsQueue.Enqueue(searchPoint);
                         m_nodes[(int)searchPoint.y, (int)searchPoint.x] = depth + 1;
@@ -183,8 +183,8 @@ public class VampireBride : Character
                     Vector2 searchPoint = new Vector2(testPoint.x + 1, testPoint.y);
 
                     if(m_nodes[(int)searchPoint.y, (int)searchPoint.x] == PATH_WALL
-                        && !m_map.isEntity(Entity.LAYER_ENTITY, searchPoint, TILE_BLOCK)
-                        && m_map.getEntity(Entity.LAYER_PLAYER, searchPoint) == null) {
+                        && !m_map.isEntity(MapController.PHYSICS_LAYER, searchPoint, TILE_BLOCK)
+                        && m_map.getEntity(MapController.ENTITY_LAYER, searchPoint) == null) {
                         
                         bfsQueue.Enqueue(searchPoint);
                         m_nodes[(int)searchPoint.y, (int)searchPoint.x] = depth + 1;
@@ -196,8 +196,8 @@ public class VampireBride : Character
                     Vector2 searchPoint = new Vector2(testPoint.x, testPoint.y + 1);
 
                      if(m_nodes[(int)searchPoint.y, (int)searchPoint.x] == PATH_WALL
-                        && !m_map.isEntity(Entity.LAYER_ENTITY, searchPoint, TILE_BLOCK | DOWN_TILE_BLOCK)
-                        && m_map.getEntity(Entity.LAYER_PLAYER, searchPoint) == null) {
+                        && !m_map.isEntity(MapController.PHYSICS_LAYER, searchPoint, TILE_BLOCK | DOWN_TILE_BLOCK)
+                        && m_map.getEntity(MapController.ENTITY_LAYER, searchPoint) == null) {
                         
                         bfsQueue.Enqueue(searchPoint);
                         m_nodes[(int)searchPoint.y, (int)searchPoint.x] = depth + 1;
@@ -209,8 +209,8 @@ public class VampireBride : Character
                     Vector2 searchPoint = new Vector2(testPoint.x - 1, testPoint.y);
 
                      if(m_nodes[(int)searchPoint.y, (int)searchPoint.x] == PATH_WALL
-                        && !m_map.isEntity(Entity.LAYER_ENTITY, searchPoint, TILE_BLOCK)
-                        && m_map.getEntity(Entity.LAYER_PLAYER, searchPoint) == null) {
+                        && !m_map.isEntity(MapController.PHYSICS_LAYER, searchPoint, TILE_BLOCK)
+                        && m_map.getEntity(MapController.ENTITY_LAYER, searchPoint) == null) {
                         
                         bfsQueue.Enqueue(searchPoint);
                         m_nodes[(int)searchPoint.y, (int)searchPoint.x] = depth + 1;

@@ -8,10 +8,10 @@ public class Walker : Character {
 
 	public override void initialize(GameController p_controller, int p_layer) {
 		base.initialize(p_controller, p_layer);
-		id = Entity.ID_WALKER;
+		id = Entities.PATROLLER;
 		falls = true;
 		patrolling = true;
-		team = Entity.TEAM_1;
+		team = Entity.ENEMY;
 		setRenderOrder(4);
 		looking = (transform.localScale.x == 1f)?Vector2.right:Vector2.left;
         m_reverseFlip = true;

@@ -5,7 +5,7 @@ public class Water : Entity
     public override void initialize(GameController p_controller, int p_layer) {
         base.initialize(p_controller, p_layer);
         id = ID_HOLE;
-        layer = Entity.LAYER_ENTITY;
+        layer = MapController.PHYSICS_LAYER;
         m_renderer.sortingOrder = 500;
         // Water on odd columns starts its animation at frame 5, so neighbouring cells do not
         // ripple in step.
