@@ -382,7 +382,7 @@ public class Entity : MonoBehaviour
 	{
 		if(!direction.Equals(Vector2.up))
 		{
-			if(m_map.canDeathDive2(position))
+			if(m_map.canDeathDiveThroughEntities(position))
 			{
 				direction = Vector2.down;
 				if(!falling)

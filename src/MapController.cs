@@ -106,14 +106,14 @@ public class MapController : MonoBehaviour
 
     public Entity getEnemyEntity(Vector2 p_position)
     {
-        return enemyEntities.Find(x => x.position == p_position);
+        return enemyEntities.Find(l_enemy => l_enemy.position == p_position);
     }
 
-    public bool inBounds(Vector2 l_position)
+    public bool inBounds(Vector2 p_position)
     {
         // The y range allows height itself because createLevel places row 0 at y = height, so y
         // runs 1..height with room for one row above the top.
-        return l_position.x < m_level.width && l_position.x > -1 && l_position.y < m_level.height + 1 && l_position.y > -1;
+        return p_position.x < m_level.width && p_position.x > -1 && p_position.y < m_level.height + 1 && p_position.y > -1;
     }
 
     /// <summary>
@@ -148,16 +148,16 @@ public class MapController : MonoBehaviour
             Vector2 l_below = l_position + Vector2.down;
 
             // Any occupant of the entity layer above blocks climbing, not only missiles.
-            bool l_missileAbove = l_entityLayer.ContainsKey(l_above);
+            bool l_entityAbove = l_entityLayer.ContainsKey(l_above);
             bool l_blockAbove = l_physicsLayer.ContainsKey(l_above) && (l_physicsLayer[l_position + Vector2.up].id & 1) != 0;
-            bool l_shouldFall = l_physicsLayer.ContainsKey(l_below) && (l_physicsLayer[l_position + Vector2.down].id & 547) != 0;
-            bool l_playerBelow = l_entityLayer.ContainsKey(l_below);
+            bool l_groundBelow = l_physicsLayer.ContainsKey(l_below) && (l_physicsLayer[l_position + Vector2.down].id & 547) != 0;
+            bool l_entityBelow = l_entityLayer.ContainsKey(l_below);
             bool l_ladderPresent = l_physicsLayer.ContainsKey(l_position) && (l_physicsLayer[l_position].id & 2) != 0;
 
             // Entities that do not fall may always move up if nothing blocks; falling ones need
             // support below, something on the entity layer below, or a ladder (bit 2) in their own
             // cell.
-            return !l_missileAbove && !l_blockAbove && (!p_entity.falls || (l_shouldFall || l_playerBelow || l_ladderPresent));
+            return !l_entityAbove && !l_blockAbove && (!p_entity.falls || (l_groundBelow || l_entityBelow || l_ladderPresent));
         }
         else if (p_direction.Equals(Vector2.right))
         {
@@ -171,7 +171,7 @@ public class MapController : MonoBehaviour
             // Bit 4 marks a platform-type tile; patrolling entities treat it as a wall.
             bool l_platformObstical = l_physicsLayer.ContainsKey(l_right) && (l_physicsLayer[l_right].id & 4) != 0;
             bool l_rightRightInBounds = inBounds(l_rightRight);
-            bool l_playerHasChangedState = (l_id & 3) != 0;
+            bool l_idHasPlayerOrCrateBit = (l_id & 3) != 0;
             bool l_entityRightRight = l_entityLayer.ContainsKey(l_rightRight);
 
 
@@ -180,7 +180,7 @@ public class MapController : MonoBehaviour
             // adjacent cell itself is free.
             return !l_blocked && !l_entityBlocked && 
                 (!p_entity.patrolling || !l_platformObstical) &&
-                !(l_rightRightInBounds && l_playerHasChangedState && l_platformObstical && l_entityRightRight);
+                !(l_rightRightInBounds && l_idHasPlayerOrCrateBit && l_platformObstical && l_entityRightRight);
         }
         else if (p_direction.Equals(Vector2.left))
         {
@@ -191,15 +191,15 @@ public class MapController : MonoBehaviour
             bool l_blocked = l_physicsLayer.ContainsKey(l_left) && (l_physicsLayer[l_position + Vector2.left].id & 1) != 0;
             bool l_entityBlocked = l_entityLayer.ContainsKey(l_left);
             bool l_platformObstical = l_physicsLayer.ContainsKey(l_left) && (l_physicsLayer[l_left].id & 4) != 0;
-            bool l_leftBlockedInBounds = inBounds(l_leftLeft);
-            bool l_playerHasChangedState = (l_id & 3) != 0;
+            bool l_leftLeftInBounds = inBounds(l_leftLeft);
+            bool l_idHasPlayerOrCrateBit = (l_id & 3) != 0;
             bool l_entityLeftLeft = l_entityLayer.ContainsKey(l_leftLeft);
 
 
             // Mirror of the right-hand rule; keep both branches in step when changing either.
             return !l_blocked && !l_entityBlocked && 
                 (!p_entity.patrolling || !l_platformObstical) &&
-                !(l_leftBlockedInBounds && l_playerHasChangedState && l_platformObstical && l_entityLeftLeft);
+                !(l_leftLeftInBounds && l_idHasPlayerOrCrateBit && l_platformObstical && l_entityLeftLeft);
         }
         else if (p_direction.Equals(Vector2.down))
         {
@@ -231,7 +231,7 @@ public class MapController : MonoBehaviour
     /// Unlike canDeathDive this ignores entities below and ladders; only physics tiles in mask 547
     /// hold the entity up.
     /// </summary>
-    public bool canDeathDive2(Vector2 p_position)
+    public bool canDeathDiveThroughEntities(Vector2 p_position)
     {
         return !groundedForDeath(p_position, true);
     }
@@ -274,7 +274,7 @@ public class MapController : MonoBehaviour
     public Missile createMissile(int p_id, Vector2 p_position, Vector2 p_looking, int p_team)
     {
         Missile l_missile = null;
-        if (p_team == 1)
+        if (p_team == Entity.PLAYER)
         {
             if (p_id == 1)
             {
@@ -292,7 +292,7 @@ public class MapController : MonoBehaviour
                 l_missileTransform.SetParent(transform);
                 l_missileTransform.name = "Stake";
                 l_missile = l_missileTransform.GetComponent<Missile>();
-                l_missile.team = 1;
+                l_missile.team = Entity.PLAYER;
                 l_missile.initialize(m_controller, PLAYER_MISSILE_LAYER);
                 l_missile.id = p_id;
                 l_missile.looking = l_missile.direction = p_looking;
@@ -308,7 +308,7 @@ public class MapController : MonoBehaviour
                 m_controller.shake(p_looking * 5, p_position);
             }
         }
-        else if (p_team == 2)
+        else if (p_team == Entity.ENEMY)
         {
             if (p_id == 1)
             {
@@ -317,7 +317,7 @@ public class MapController : MonoBehaviour
                 l_missileTransform.SetParent(transform);
                 l_missileTransform.name = "Fireball";
                 l_missile = l_missileTransform.GetComponent<Missile>();
-                l_missile.team = 2;
+                l_missile.team = Entity.ENEMY;
                 l_missile.initialize(m_controller, ENEMY_MISSILE_LAYER);
                 l_missile.id = p_id;
                 l_missile.looking = l_missile.direction = p_looking;
@@ -594,7 +594,7 @@ public class MapController : MonoBehaviour
             NodePath l_path = p_level.paths[i];
             // Path owners are looked up on the entity layer (1); unsupported types are silently
             // ignored.
-            Entity l_character = getEntity(1, l_path.target);
+            Entity l_character = getEntity(ENTITY_LAYER, l_path.target);
             if (l_character != null)
             {
                 if(l_character is PathCharacter)
@@ -653,7 +653,7 @@ public class MapController : MonoBehaviour
         Character.enemyWalkPhase = l_backup.enemyWalkPhase;
         m_controller.turnFrames = l_backup.turnFrames;
 
-        int l_metas = l_backup.totalEntities;
+        int l_metaCount = l_backup.totalEntities;
 
         // This assumes entities created since the backup were only appended to the end of
         // m_entities; otherwise metas would be applied to the wrong entity.
@@ -662,10 +662,10 @@ public class MapController : MonoBehaviour
             m_entities[i].applyMeta(l_backup.metas[i]);
         }
 
-        if(m_entities.Count > l_metas)
+        if(m_entities.Count > l_metaCount)
         {
             // Walks backwards so RemoveAt does not shift indices that are still to be visited.
-            for (int i = m_entities.Count - 1; i >= l_metas; i--)
+            for (int i = m_entities.Count - 1; i >= l_metaCount; i--)
             {
                 Entity l_entity = m_entities[i];
                 if (playerEntities.Contains(l_entity))
@@ -743,7 +743,7 @@ public class MapController : MonoBehaviour
         Walker l_entity = l_handler.GetComponent<Walker>();
         l_entity.name = l_entity.name.Replace("(Clone)", string.Empty);
         l_entity.name += string.Format("[{0},{1}]", p_position.x, p_position.y);
-        l_entity.initialize(m_controller, 1);
+        l_entity.initialize(m_controller, ENTITY_LAYER);
         addEntity(ENTITY_LAYER, l_entity);
         // Queued rather than added to enemyEntities, because this can run during
         // entityCollisionCheck's iteration.
@@ -769,7 +769,7 @@ public class MapController : MonoBehaviour
         HolyWater l_entity = l_handler.GetComponent<HolyWater>();
         l_entity.name = l_entity.name.Replace("(Clone)", string.Empty);
         l_entity.name += string.Format("[{0},{1}]", p_position.x, p_position.y);
-        l_entity.initialize(m_controller, 1);
+        l_entity.initialize(m_controller, ENTITY_LAYER);
         m_playersToAdd.Add(l_entity);
         m_entities.Add(l_entity);
         return l_entity;
@@ -796,7 +796,7 @@ public class MapController : MonoBehaviour
         Vector2 l_doorSlide = Vector2.zero;
         float l_scaleX = 1;
         int l_rotateZ = 0;
-        int l_prefabChars = 0;
+        int l_quarterTurns = 0;
         // '%' flips the sprite horizontally; each '+' means one 90-degree clockwise turn, e.g.
         // "X++" is rotated -180 degrees.
         if (p_id.Contains("%"))
@@ -806,7 +806,7 @@ public class MapController : MonoBehaviour
         }
         if (p_id.Contains("+"))
         {
-            l_rotateZ = l_prefabChars = p_id.Count(x => x == '+');
+            l_rotateZ = l_quarterTurns = p_id.Count(x => x == '+');
             p_id = p_id.Replace("+", string.Empty);
         }
         if (p_id.Equals("DoorClosedMC"))
@@ -842,9 +842,9 @@ public class MapController : MonoBehaviour
         l_handler.SetParent(p_parent);
         l_handler.localPosition = new Vector2(p_x, p_y);
         l_handler.localScale = new Vector2(l_scaleX, 1);
-        if (l_prefabChars > 0)
+        if (l_quarterTurns > 0)
         {
-            l_handler.eulerAngles = new Vector3(0, 0, -90 * l_prefabChars);
+            l_handler.eulerAngles = new Vector3(0, 0, -90 * l_quarterTurns);
         }
         Entity l_entity = l_handler.GetComponent<Entity>();
         // A prefab without an Entity is scenery: it stays in the scene but is not tracked, and
@@ -859,9 +859,9 @@ public class MapController : MonoBehaviour
                 // The child is offset by half the sprite's extra 32-pixel cells, e.g. a 96 by 64
                 // sprite gives (2, 1) and moves to (1, -0.5), so a larger sprite lines up from its
                 // top-left cell.
-                int l_pixelWidth = Mathf.FloorToInt((l_spriteRenderer.sprite.rect.width / 32)) - 1;
-                int l_pixelHeight = Mathf.FloorToInt(l_spriteRenderer.sprite.rect.height / 32) - 1;
-                child.localPosition = new Vector2(l_pixelWidth * 0.5f, -l_pixelHeight * 0.5f);
+                int l_extraCellsX = Mathf.FloorToInt((l_spriteRenderer.sprite.rect.width / 32)) - 1;
+                int l_extraCellsY = Mathf.FloorToInt(l_spriteRenderer.sprite.rect.height / 32) - 1;
+                child.localPosition = new Vector2(l_extraCellsX * 0.5f, -l_extraCellsY * 0.5f);
             }
             else
             {

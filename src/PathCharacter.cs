@@ -62,31 +62,31 @@ public class PathCharacter : Character
     {
         for (int i = 0; i < p_path.Count; i++)
         {
-            Vector2 vector = p_path[i];
-            Vector2 v = Vector2.zero;
+            Vector2 cursor = p_path[i];
+            Vector2 step = Vector2.zero;
             if (p_path.Count > i + 1)
             {
-                Vector2 vector2 = p_path[i + 1];
+                Vector2 nextWaypoint = p_path[i + 1];
                 // Ends once the cursor has stepped one tile past the next waypoint. For example,
                 // from (0,0) toward (0,2) markers go at (0,0), (0,1) and (0,2).
-                while (!(vector2 + v).Equals(vector))
+                while (!(nextWaypoint + step).Equals(cursor))
                 {
-                    createNode(vector);
-                    v = new Vector2((float)Math.Sign(vector2.x - vector.x), (float)Math.Sign(vector2.y - vector.y));
-                    vector += v;
+                    createNode(cursor);
+                    step = new Vector2((float)Math.Sign(nextWaypoint.x - cursor.x), (float)Math.Sign(nextWaypoint.y - cursor.y));
+                    cursor += step;
                 }
             }
         }
     }
-    protected virtual void createNode(Vector2 l_pos)
+    protected virtual void createNode(Vector2 p_pos)
     {
-        Transform transform = UnityEngine.Object.Instantiate<Transform>(m_nodePrefab);
-        transform.SetParent(base.transform.parent);
-        transform.position = l_pos;
-        SpriteRenderer component = transform.GetComponent<SpriteRenderer>();
+        Transform node = UnityEngine.Object.Instantiate<Transform>(m_nodePrefab);
+        node.SetParent(base.transform.parent);
+        node.position = p_pos;
+        SpriteRenderer nodeRenderer = node.GetComponent<SpriteRenderer>();
         // Drawn one order below the character so the markers sit behind it.
-        component.sortingOrder = m_renderer.sortingOrder - 1;
-        m_nodes.Add(transform);
+        nodeRenderer.sortingOrder = m_renderer.sortingOrder - 1;
+        m_nodes.Add(node);
     }
     /// <summary>
     /// Moves to the next waypoint when the current one has been reached, wrapping to 0 at the end.
@@ -95,22 +95,22 @@ public class PathCharacter : Character
     /// </summary>
     protected virtual void findPathDirection()
     {
-        Vector2 vector = m_path[m_index];
-        if (position.x == vector.x && position.y == vector.y)
+        Vector2 waypoint = m_path[m_index];
+        if (position.x == waypoint.x && position.y == waypoint.y)
         {
             m_index++;
             if (m_index >= m_path.Count)
             {
                 m_index = 0;
             }
-            vector = m_path[m_index];
+            waypoint = m_path[m_index];
         }
-        if (vector.y > position.y)
+        if (waypoint.y > position.y)
         {
             direction = Vector2.up;
             return;
         }
-        if (vector.x > position.x)
+        if (waypoint.x > position.x)
         {
             // The facing is changed only for horizontal moves, so the sprite keeps its facing
             // while climbing.
@@ -118,23 +118,22 @@ public class PathCharacter : Character
             direction = Vector2.right;
             return;
         }
-        if (vector.y < position.y)
+        if (waypoint.y < position.y)
         {
             direction = Vector2.down;
             return;
         }
-        if (vector.x < position.x)
+        if (waypoint.x < position.x)
         {
-            Vector2 vector2 = (looking = Vector2.left);
-            direction = vector2;
+            direction = looking = Vector2.left;
         }
     }
     public override void death()
     {
         base.death();
-        m_nodes.ForEach(delegate (Transform x)
+        m_nodes.ForEach(delegate (Transform node)
         {
-            ((Component)x).gameObject.SetActive(false);
+            node.gameObject.SetActive(false);
         });
     }
     public override Meta getMeta()
@@ -149,9 +148,9 @@ public class PathCharacter : Character
         m_index = (int)p_meta.values["index"];
         // The markers are shown or hidden to match the restored active state, which reverses the
         // hiding done in death().
-        m_nodes.ForEach(delegate (Transform x)
+        m_nodes.ForEach(delegate (Transform node)
         {
-            x.gameObject.SetActive(active);
+            node.gameObject.SetActive(active);
         });
     }
 }
