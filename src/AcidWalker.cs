@@ -15,7 +15,7 @@ public class AcidWalker : Character
         id = 512;
         falls = true;
         patrolling = true;
-        team = 2;
+        team = Entity.ENEMY;
         looking = (transform.localScale.x == 1) ? Vector2.right : Vector2.left;
         m_reverseFlip = true;
         setRenderOrder(4);
@@ -38,7 +38,7 @@ public class AcidWalker : Character
         position += Vector2.down;
         if (position.y > 0)
         {
-            Entity target = m_map.getEntity(0, position);
+            Entity target = m_map.getEntity(MapController.PHYSICS_LAYER, position);
             if (target != null)
             {
                 applyAcid(position);
@@ -52,7 +52,7 @@ public class AcidWalker : Character
     /// </summary>
     public void applyAcid(Vector2 p_position)
     {
-        Entity target = m_map.getEntity(0, p_position);
+        Entity target = m_map.getEntity(MapController.PHYSICS_LAYER, p_position);
         if (target != null)
         {
             target.erase();
@@ -61,10 +61,10 @@ public class AcidWalker : Character
             m_acidTile.position = p_position;
             AcidTile acidTile = m_acidTile.GetComponent<AcidTile>();
             acidTile.playAcidDrip();
-            Entity topTile = m_map.getEntity(0, p_position + Vector2.up);
-            Entity bottomTile = m_map.getEntity(0, p_position + Vector2.down);
-            Entity rightTile = m_map.getEntity(0, p_position + Vector2.right);
-            Entity leftTile = m_map.getEntity(0, p_position + Vector2.left);
+            Entity topTile = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.up);
+            Entity bottomTile = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.down);
+            Entity rightTile = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.right);
+            Entity leftTile = m_map.getEntity(MapController.PHYSICS_LAYER, p_position + Vector2.left);
             if (topTile != null && (topTile.id & (int)EntityCategory.TERRAIN) != 0)
             {
                 acidTile.topTile.SetActive(true);

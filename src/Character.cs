@@ -157,9 +157,9 @@ public class Character : Entity
 
     public override Meta getMeta()
     {
-        Meta m = base.getMeta();
-        m.deathDiving = deathDiving;
-        return m;
+        Meta meta = base.getMeta();
+        meta.deathDiving = deathDiving;
+        return meta;
     }
 
     public override void applyMeta(Meta p_meta)

@@ -100,7 +100,7 @@ public class Chaser : Character
 		AudioManager.Instance.play("Dracula/DeathAmbient");
 		AudioManager.Instance.play("Dracula/Rumble");
 
-		Transform l_draculaDeath = (Transform)Instantiate(m_draculaDeathPrefab);
+		Transform l_draculaDeath = Instantiate(m_draculaDeathPrefab);
 
 		l_draculaDeath.position = position + new Vector2(.218f, -.748f);
 

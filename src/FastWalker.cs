@@ -23,15 +23,13 @@ public class FastWalker : Character
 		id = 16;
 		falls = true;
 		patrolling = true;
-		team = 2;
+		team = Entity.ENEMY;
 		m_renderer.sortingOrder = 204;
 		doubleMove = true;
 		m_reverseFlip = true;
 		Vector3 localScale = base.transform.localScale;
 		// Facing is read from the prefab's scale: x scale 1 means right, anything else left.
-		Vector2 vector2 = (localScale.x == 1f ? Vector2.right : Vector2.left);
-		direction = vector2;
-		looking = vector2;
+		direction = looking = (localScale.x == 1f ? Vector2.right : Vector2.left);
 		previousLooking = looking;
 		previousPosition = position;
 		setupGhosts();
@@ -43,18 +41,18 @@ public class FastWalker : Character
 	/// </summary>
 	private void setupGhosts()
 	{
-		float num = 1f;
-		float num2 = num / (float)(m_ghosts.Count + 1);
+		float alpha = 1f;
+		float alphaStep = alpha / (float)(m_ghosts.Count + 1);
 		for (int i = 0; i < m_ghosts.Count; i++)
 		{
-			Transform transform = m_ghosts[i];
-			SpriteRenderer component = transform.GetComponent<SpriteRenderer>();
-			num -= num2;
-			component.color = new Color(1f, 1f, 1f, num);
-			component.sortingOrder = 203 - i;
+			Transform ghost = m_ghosts[i];
+			SpriteRenderer ghostRenderer = ghost.GetComponent<SpriteRenderer>();
+			alpha -= alphaStep;
+			ghostRenderer.color = new Color(1f, 1f, 1f, alpha);
+			ghostRenderer.sortingOrder = 203 - i;
 			// Reparented to the walker's parent so the afterimages stay where they are put instead
 			// of moving with the walker.
-			transform.SetParent(base.transform.parent);
+			ghost.SetParent(base.transform.parent);
 		}
 	}
 
@@ -98,8 +96,8 @@ public class FastWalker : Character
 	{
 		// A turn that covered two tiles moves at twice the speed, so both one- and two-tile turns
 		// take about three frames.
-		int num = Mathf.Abs((int)position.x - (int)previousPosition.x);
-		if (num == 2)
+		int tilesMoved = Mathf.Abs((int)position.x - (int)previousPosition.x);
+		if (tilesMoved == 2)
 		{
 			base.transform.position = Vector3.MoveTowards(base.transform.position, m_targetPoint, 0.6666667f);
 		}
@@ -126,40 +124,40 @@ public class FastWalker : Character
 		{
 			return;
 		}
-		Transform transform = null;
-		Transform transform2 = null;
+		Transform ghost = null;
+		Transform leader = null;
 		// Walks the trail from the back: each ghost copies the one ahead, so poses lag one frame
 		// per ghost.
-		for (int num = m_ghosts.Count - 1; num > 0; num--)
+		for (int i = m_ghosts.Count - 1; i > 0; i--)
 		{
-			transform = m_ghosts[num];
-			transform2 = m_ghosts[num - 1];
-			transform.position = transform2.position;
-			transform.localScale = transform2.localScale;
-			SpriteAnimation component = transform.GetComponent<SpriteAnimation>();
-			SpriteAnimation component2 = transform2.GetComponent<SpriteAnimation>();
-			if (!component.currentAnimationName.Equals(component2.currentAnimationName))
+			ghost = m_ghosts[i];
+			leader = m_ghosts[i - 1];
+			ghost.position = leader.position;
+			ghost.localScale = leader.localScale;
+			SpriteAnimation ghostAnimation = ghost.GetComponent<SpriteAnimation>();
+			SpriteAnimation leaderAnimation = leader.GetComponent<SpriteAnimation>();
+			if (!ghostAnimation.currentAnimationName.Equals(leaderAnimation.currentAnimationName))
 			{
-				if (!component.gameObject.activeSelf)
+				if (!ghostAnimation.gameObject.activeSelf)
 				{
-					component.gameObject.SetActive(true);
+					ghostAnimation.gameObject.SetActive(true);
 				}
-				component.Play(component2.currentAnimationName);
+				ghostAnimation.Play(leaderAnimation.currentAnimationName);
 			}
 		}
 		// The first ghost follows the walker's first child sprite and current animation.
-		transform = m_ghosts[0];
-		transform2 = base.transform.GetChild(0);
-		transform.position = transform2.position;
-		transform.localScale = base.transform.localScale;
-		SpriteAnimation component3 = transform.GetComponent<SpriteAnimation>();
-		if (!component3.currentAnimationName.Equals(m_animator.currentAnimationName))
+		ghost = m_ghosts[0];
+		leader = base.transform.GetChild(0);
+		ghost.position = leader.position;
+		ghost.localScale = base.transform.localScale;
+		SpriteAnimation firstGhostAnimation = ghost.GetComponent<SpriteAnimation>();
+		if (!firstGhostAnimation.currentAnimationName.Equals(m_animator.currentAnimationName))
 		{
-			if (!component3.gameObject.activeSelf)
+			if (!firstGhostAnimation.gameObject.activeSelf)
 			{
-				component3.gameObject.SetActive(true);
+				firstGhostAnimation.gameObject.SetActive(true);
 			}
-			component3.Play(m_animator.currentAnimationName);
+			firstGhostAnimation.Play(m_animator.currentAnimationName);
 		}
 		if (deathDiving)
 		{

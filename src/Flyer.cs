@@ -11,7 +11,7 @@ public class Flyer : PathCharacter
 	{
 		base.initialize(p_controller, p_layer);
 		id = 32;
-		team = 2;
+		team = Entity.ENEMY;
 		m_reverseFlip = true;
 		m_renderer.sortingOrder = 199;
 	}
@@ -28,7 +28,7 @@ public class Flyer : PathCharacter
 		findPathDirection();
 		Entity entity = m_map.getEntity(layer, position + direction);
 		// Id bit 1 marks the hero: instead of stepping into him, it hits him.
-		if (entity != null && (entity.id & 1) != 0)
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
 			setKilledPlayer();
 			m_controller.player.hit();

@@ -38,14 +38,14 @@ public class Frankenstein : Character
 		id = 16384;
 		falls = true;
 		patrolling = true;
-		team = 2;
+		team = Entity.ENEMY;
 		setRenderOrder(4);
 		looking = ((!(Mathf.Abs(base.transform.localScale.x - 1f) < float.Epsilon)) ? Vector2.left : Vector2.right);
 		m_reverseFlip = true;
 		m_animator.Play("idle");
 		m_map.addEntity(layer, this, position + Vector2.up);
 		// Starting at 2 means it is not stunned; hit() resets it to 0 for a two-turn stun.
-		m_stunCount = 2;
+		m_stunCount = STUN_TIME;
 		m_shockCount = 0;
 		m_isCharging = false;
 		m_isShocking = false;
@@ -63,7 +63,7 @@ public class Frankenstein : Character
 		}
 		else
 		{
-			if (m_stunCount < 2)
+			if (m_stunCount < STUN_TIME)
 			{
 				m_stunCount++;
 				return;
@@ -105,18 +105,13 @@ public class Frankenstein : Character
 
 	public override void setKilledPlayer()
 	{
-		Vector2 vector2;
 		if (m_controller.player.position.x > position.x)
 		{
-			vector2 = Vector2.right;
-			looking = vector2;
-			killedPlayer = vector2;
+			killedPlayer = looking = Vector2.right;
 		}
 		else
 		{
-			vector2 = Vector2.left;
-			looking = vector2;
-			killedPlayer = vector2;
+			killedPlayer = looking = Vector2.left;
 		}
 	}
 
@@ -124,7 +119,7 @@ public class Frankenstein : Character
 	{
 		// A stake in either body cell along the move direction stops the step and knocks the boss
 		// back.
-		Missile missile = m_map.getEntity(2, position + p_direction) as Missile;
+		Missile missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position + p_direction) as Missile;
 		if (null != missile)
 		{
 			missile.death();
@@ -134,7 +129,7 @@ public class Frankenstein : Character
 			hit();
 			return;
 		}
-		missile = m_map.getEntity(2, position + Vector2.up + p_direction) as Missile;
+		missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position + Vector2.up + p_direction) as Missile;
 		if (null != missile)
 		{
 			missile.death();
@@ -178,7 +173,7 @@ public class Frankenstein : Character
 		}
 		// Both body cells are checked for stakes; if indestructible, the stake is still consumed
 		// but nothing is hit.
-		Missile missile = m_map.getEntity(2, position) as Missile;
+		Missile missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position) as Missile;
 		if (null != missile)
 		{
 			missile.death();
@@ -190,7 +185,7 @@ public class Frankenstein : Character
 				hit();
 			}
 		}
-		missile = m_map.getEntity(2, position + Vector2.up) as Missile;
+		missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position + Vector2.up) as Missile;
 		if (null != missile)
 		{
 			missile.death();
@@ -293,10 +288,10 @@ public class Frankenstein : Character
 		{
 			return false;
 		}
-		Entity entity = m_map.getEntity(0, position);
+		Entity entity = m_map.getEntity(MapController.PHYSICS_LAYER, position);
 		// Water is id bit 0x10000 on layer 0 under the boss, checked only when the boss is
 		// grounded.
-		return entity != null && (entity.id & 0x10000) != 0;
+		return entity != null && (entity.id & Entity.ID_HOLE) != 0;
 	}
 
 	/// <summary>
@@ -305,57 +300,57 @@ public class Frankenstein : Character
 	/// </summary>
 	private bool isPlayerInDangerZone()
 	{
-		bool result = false;
-		Vector2 vector = position + Vector2.up * 2f;
-		Vector2 vector2 = vector + Vector2.right;
-		Vector2 vector3 = vector + Vector2.left;
-		Vector2 vector4 = position + Vector2.up;
-		Vector2 vector5 = vector4 + Vector2.right;
-		Vector2 vector6 = vector4 + Vector2.left;
-		Vector2 vector9 = position + Vector2.down;
-		Vector2 vector10 = position + Vector2.right;
-		Vector2 vector11 = position + Vector2.left;
+		bool inDanger = false;
+		Vector2 twoAbove = position + Vector2.up * 2f;
+		Vector2 twoAboveRight = twoAbove + Vector2.right;
+		Vector2 twoAboveLeft = twoAbove + Vector2.left;
+		Vector2 upperCell = position + Vector2.up;
+		Vector2 upperRight = upperCell + Vector2.right;
+		Vector2 upperLeft = upperCell + Vector2.left;
+		Vector2 below = position + Vector2.down;
+		Vector2 feetRight = position + Vector2.right;
+		Vector2 feetLeft = position + Vector2.left;
 		Entity entity = null;
-		entity = m_map.getEntity(1, vector);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, twoAbove);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		entity = m_map.getEntity(1, vector2);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, twoAboveRight);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		entity = m_map.getEntity(1, vector3);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, twoAboveLeft);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		entity = m_map.getEntity(1, vector5);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, upperRight);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		entity = m_map.getEntity(1, vector6);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, upperLeft);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		entity = m_map.getEntity(1, vector9);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, below);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		entity = m_map.getEntity(1, vector10);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, feetRight);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		entity = m_map.getEntity(1, vector11);
-		if (entity != null && (entity.id & 1) != 0)
+		entity = m_map.getEntity(MapController.ENTITY_LAYER, feetLeft);
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
-			result = true;
+			inDanger = true;
 		}
-		return result;
+		return inDanger;
 	}
 }

@@ -10,7 +10,7 @@ public class Ghost : PathCharacter
 	public override void initialize(GameController p_controller, int p_layer)
 	{
 		base.initialize(p_controller, p_layer);
-		team = 2;
+		team = Entity.ENEMY;
 		m_reverseFlip = true;
 		m_renderer.sortingOrder = 199;
 	}
@@ -30,7 +30,7 @@ public class Ghost : PathCharacter
 	public override void checkCollision(bool init = false)
 	{
 		Entity entity = m_map.getEntity(layer, position);
-		if (entity != null && (entity.id & 1) != 0)
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
 			m_controller.player.hit();
 		}
@@ -40,7 +40,7 @@ public class Ghost : PathCharacter
 	{
 		findPathDirection();
 		Entity entity = m_map.getEntity(layer, position + direction);
-		if (entity != null && (entity.id & 1) != 0)
+		if (entity != null && (entity.id & Entities.PLAYER) != 0)
 		{
 			setKilledPlayer();
 			m_controller.player.hit();

@@ -11,7 +11,7 @@ public class Golem : Character
 		id = 256;
 		falls = true;
 		patrolling = true;
-		team = 2;
+		team = Entity.ENEMY;
 		looking = ((!(base.transform.localScale.x == 1f)) ? Vector2.left : Vector2.right);
 		m_reverseFlip = true;
 		setRenderOrder(4);
@@ -20,10 +20,10 @@ public class Golem : Character
 
 	public override void planMove()
 	{
-		float x = m_controller.player.position.x;
+		float playerX = m_controller.player.position.x;
 		// The hero looks away from the golem (or stands on its column), so it patrols; while he
 		// faces it, only a fall runs, when fallCheck passes.
-		if ((position.x >= x && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= x && m_controller.player.looking.Equals(Vector2.right)))
+		if ((position.x >= playerX && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= playerX && m_controller.player.looking.Equals(Vector2.right)))
 		{
 			killPatrol();
 		}
@@ -35,18 +35,18 @@ public class Golem : Character
 
 	public override void animate()
 	{
-		float x = m_controller.player.position.x;
-		// flag is true while the hero faces the golem: it then blinks when idle, and it walks in
-		// the enemy move only while it patrols.
-		bool flag = !((position.x >= x && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= x && m_controller.player.looking.Equals(Vector2.right)));
+		float playerX = m_controller.player.position.x;
+		// playerFacesGolem is true while the hero faces the golem: it then blinks when idle, and it
+		// walks in the enemy move only while it patrols.
+		bool playerFacesGolem = !((position.x >= playerX && m_controller.player.looking.Equals(Vector2.left)) || (position.x <= playerX && m_controller.player.looking.Equals(Vector2.right)));
 		if (m_stateController.current.Equals(GameStateDefinition.ENEMY_MOVE))
 		{
-			if (!flag && !m_animator.currentAnimationName.Equals("walk"))
+			if (!playerFacesGolem && !m_animator.currentAnimationName.Equals("walk"))
 			{
 				m_animator.Play("walk");
 			}
 		}
-		else if (flag)
+		else if (playerFacesGolem)
 		{
 			if (!m_animator.currentAnimationName.Equals("blink"))
 			{

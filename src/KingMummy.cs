@@ -34,10 +34,10 @@ public class KingMummy : Character
     {
         base.initialize(p_controller, p_layer);
 
-        id = 4;
+        id = Entities.PATROLLER;
         falls = true;
         patrolling = true;
-        team = 2;
+        team = Entity.ENEMY;
 
         setRenderOrder(0);
 
@@ -72,55 +72,55 @@ public class KingMummy : Character
         }
 
         // Stakes and fireballs may sit on layer 2 or 3; layer 2 is checked first.
-        Missile msl = m_map.getEntity(2, position) as Missile;
-        if (null == msl)
+        Missile missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position) as Missile;
+        if (null == missile)
         {
-            msl = m_map.getEntity(3, position) as Missile;
+            missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position) as Missile;
         }
 
-        if (null != msl)
+        if (null != missile)
         {
-            if (msl.isOnFire || msl.material == EntityMaterial.FIRE)
+            if (missile.isOnFire || missile.material == EntityMaterial.FIRE)
             {
                 // death() ignores calls unless m_canDie is set, which keeps plain stakes and other
                 // death paths from hurting the boss.
                 m_canDie = true;
-                msl.death();
+                missile.death();
 
-                m_hitSide = msl.looking;
+                m_hitSide = missile.looking;
 
                 SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Hit", m_controller.player.position, position, 2, 1f);
                 death();
             }
             else
             {
-                msl.death();
+                missile.death();
                 m_flashWhiteEffect.flash();
             }
         }
 
         // Repeats the check for the upper body tile registered at initialize.
-        msl = m_map.getEntity(2, position + Vector2.up) as Missile;
-        if (null == msl)
+        missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position + Vector2.up) as Missile;
+        if (null == missile)
         {
-            msl = m_map.getEntity(3, position + Vector2.up) as Missile;
+            missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position + Vector2.up) as Missile;
         }
 
-        if (null != msl)
+        if (null != missile)
         {
-            if (msl.isOnFire || msl.material == EntityMaterial.FIRE)
+            if (missile.isOnFire || missile.material == EntityMaterial.FIRE)
             {
                 m_canDie = true;
-                msl.death();
+                missile.death();
 
-                m_hitSide = msl.looking;
+                m_hitSide = missile.looking;
 
                 SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Hit", m_controller.player.position, position, 2, 1f);
                 death();
             }
             else
             {
-                msl.death();
+                missile.death();
                 m_flashWhiteEffect.flash();
             }
         }
@@ -133,15 +133,15 @@ public class KingMummy : Character
             return;
         }
 
-        Character cha = m_map.getEntity(1, position + Vector2.up) as Character;
+        Character character = m_map.getEntity(MapController.ENTITY_LAYER, position + Vector2.up) as Character;
         // A player standing on its head is crushed unless a layer-0 block with id bit 2 occupies
         // that tile.
-        if (null != cha && cha is Player)
+        if (null != character && character is Player)
         {
             // Find if there is a Block above
-            if (!m_map.containsObject(0, position + Vector2.up, 2))
+            if (!m_map.containsObject(MapController.PHYSICS_LAYER, position + Vector2.up, 2))
             {
-                cha.death();
+                character.death();
             }
             return;
         }
@@ -166,20 +166,20 @@ public class KingMummy : Character
 
         // Checks the destination tiles before moving, so a missile in the way is resolved instead
         // of being walked through.
-        Missile msl = m_map.getEntity(2, position + p_direction) as Missile;
-        if (null == msl)
+        Missile missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position + p_direction) as Missile;
+        if (null == missile)
         {
-            msl = m_map.getEntity(3, position + p_direction) as Missile;
+            missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position + p_direction) as Missile;
         }
 
-        if (null != msl)
+        if (null != missile)
         {
-            if (msl.isOnFire || msl.material == EntityMaterial.FIRE)
+            if (missile.isOnFire || missile.material == EntityMaterial.FIRE)
             {
                 m_canDie = true;
-                msl.death();
+                missile.death();
 
-                m_hitSide = msl.looking;
+                m_hitSide = missile.looking;
 
                 SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Hit", m_controller.player.position, position, 2, 1f);
                 death();
@@ -189,27 +189,27 @@ public class KingMummy : Character
 
         // A missile that does not burn is destroyed and only flashes the boss, and the step is
         // cancelled.
-        if (null != msl)
+        if (null != missile)
         {
-            msl.death();
+            missile.death();
             m_flashWhiteEffect.flash();
             return;
         }
 
-        msl = m_map.getEntity(2, position + Vector2.up + p_direction) as Missile;
-        if (null == msl)
+        missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position + Vector2.up + p_direction) as Missile;
+        if (null == missile)
         {
-            msl = m_map.getEntity(3, position + Vector2.up + p_direction) as Missile;
+            missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position + Vector2.up + p_direction) as Missile;
         }
 
-        if (null != msl)
+        if (null != missile)
         {
-            if (msl.isOnFire || msl.material == EntityMaterial.FIRE)
+            if (missile.isOnFire || missile.material == EntityMaterial.FIRE)
             {
                 m_canDie = true;
-                msl.death();
+                missile.death();
 
-                m_hitSide = msl.looking;
+                m_hitSide = missile.looking;
 
                 SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Hit", m_controller.player.position, position, 2, 1f);
                 death();
@@ -217,9 +217,9 @@ public class KingMummy : Character
             }
         }
 
-        if (null != msl)
+        if (null != missile)
         {
-            msl.death();
+            missile.death();
             m_flashWhiteEffect.flash();
             return;
         }
@@ -237,16 +237,16 @@ public class KingMummy : Character
     {
         if (null != m_lastHitEntity && m_lastHitEntity is Missile)
         {
-            Missile msl = m_lastHitEntity as Missile;
+            Missile missile = m_lastHitEntity as Missile;
 
-            if (null == msl)
+            if (null == missile)
             {
-                msl = m_map.getEntity(3, position) as Missile;
+                missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position) as Missile;
             }
 
-            if (null != msl)
+            if (null != missile)
             {
-                if (msl.isOnFire || msl.material == EntityMaterial.FIRE)
+                if (missile.isOnFire || missile.material == EntityMaterial.FIRE)
                 {
                     m_canDie = true;
                     SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Hit", m_controller.player.position, position, 2, 1f);
@@ -275,22 +275,22 @@ public class KingMummy : Character
         position = m_nodes[m_currentNode];
         m_map.addEntity(layer, this, position + Vector2.up);
 
-        string name = string.Empty;
+        string animationName = string.Empty;
 
         if (m_health > 1)
         {
-            name = "teleport-1";
+            animationName = "teleport-1";
         }
         else
         {
-            name = "teleport-2";
+            animationName = "teleport-2";
         }
 
         // The visual transform only snaps to the new node once the vanish animation ends; logical
         // position changes immediately.
-        m_animator.PlayWithCallBack(name, (x, y) => {
+        m_animator.PlayWithCallBack(animationName, (vanishAnimation, vanishData) => {
             transform.position = position;
-            m_animator.PlayWithCallBack("teleport-in", (x1, y1) => {
+            m_animator.PlayWithCallBack("teleport-in", (inAnimation, inData) => {
                 m_isTeleporting = false;
 
                 if (m_health > 1)
@@ -326,18 +326,18 @@ public class KingMummy : Character
 
 
                 SingletonBehaviour<AudioManager>.Instance.play("mummyBossDeath");
-                m_animator.PlayWithOnKeyFrameEvent("death", (x, y, f, s) => {
+                m_animator.PlayWithOnKeyFrameEvent("death", (animation, data, frame, sprite) => {
 
                     // Frames 11 and 71 of the death animation fade the fire overlay in and out;
                     // level completion waits for the fade out to finish.
-                    if (f == 11)
+                    if (frame == 11)
                     {
                         m_fireOverlay.gameObject.SetActive(true);
                         m_fireOverlay.color = new Color(1f, 1f, 1f, 0f);
                         m_fireOverlay.DOFade(1f, .5f);
                     }
 
-                    if (f == 71)
+                    if (frame == 71)
                     {
                         m_fireOverlay.DOFade(0f, .5f).OnComplete(() =>{
                             m_fireOverlay.gameObject.SetActive(false);

@@ -21,10 +21,10 @@ public class Mummy : Character
 
         base.initialize (p_controller, p_layer);
 
-        id = 4;
+        id = Entities.PATROLLER;
         falls = true;
         patrolling = true;
-        team = 2;
+        team = Entity.ENEMY;
 
         setRenderOrder(4);
 
@@ -40,26 +40,26 @@ public class Mummy : Character
             return;
         }
 
-        Missile msl = m_map.getEntity(2, position) as Missile;
-        if (null == msl)
+        Missile missile = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position) as Missile;
+        if (null == missile)
         {
-            msl = m_map.getEntity(3, position) as Missile;
+            missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position) as Missile;
         }
 
-        if (null != msl)
+        if (null != missile)
         {
             // A stake that does not burn is destroyed and only flashes the mummy.
-            if (msl.isOnFire || msl.material == EntityMaterial.FIRE)
+            if (missile.isOnFire || missile.material == EntityMaterial.FIRE)
             {
                 m_canDie = true;
-                msl.death();
-                m_hitSide = msl.looking;
+                missile.death();
+                m_hitSide = missile.looking;
                 SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Hit", m_controller.player.position, position, 2, 1f);
                 death();
             }
             else
             {
-                msl.death();
+                missile.death();
                 m_flashWhiteEffect.flash();
             }
         }
@@ -121,16 +121,16 @@ public class Mummy : Character
     {
         if (null != m_lastHitEntity && m_lastHitEntity is Missile)
         {
-            Missile msl = m_lastHitEntity as Missile;
+            Missile missile = m_lastHitEntity as Missile;
 
-            if (null == msl)
+            if (null == missile)
             {
-                msl = m_map.getEntity(3, position) as Missile;
+                missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position) as Missile;
             }
 
-            if (null != msl)
+            if (null != missile)
             {
-                if (msl.isOnFire || msl.material == EntityMaterial.FIRE)
+                if (missile.isOnFire || missile.material == EntityMaterial.FIRE)
                 {
                     m_canDie = true;
                     SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Hit", m_controller.player.position, position, 2, 1f);

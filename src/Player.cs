@@ -42,10 +42,10 @@ public class Player : Character
     {
         base.initialize(p_controller, p_layer);
         Player.instance = this;
-        id = 1;
+        id = Entities.PLAYER;
         setRenderOrder(0);
         lastDirection = Vector2.zero;
-        team = 1;
+        team = Entity.PLAYER;
         falls = true;
         reloading = false;
 
@@ -94,11 +94,11 @@ public class Player : Character
         {
             if (!m_animator.currentAnimationName.Equals("INTRO"))
             {
-                m_animator.PlayWithOnKeyFrameEvent("INTRO", (x, y, f, s) =>
+                m_animator.PlayWithOnKeyFrameEvent("INTRO", (animation, data, frame, sprite) =>
                   {
                       // Keyframe callbacks can fire again, so the flag makes the reload sound play
                       // only once per Player.
-                      if (f == 3 && !m_playedReload)
+                      if (frame == 3 && !m_playedReload)
                       {
                           m_playedReload = true;
                           SingletonBehaviour<AudioManager>.Instance.play("Hunter/Reload");
@@ -110,9 +110,9 @@ public class Player : Character
         {
             if (!m_animator.currentAnimationName.Equals("FINISH"))
             {
-                m_animator.PlayWithOnKeyFrameEvent("FINISH", (x, y, f, s) =>
+                m_animator.PlayWithOnKeyFrameEvent("FINISH", (animation, data, frame, sprite) =>
                 {
-                    if (f == 10)
+                    if (frame == 10)
                     {
                         SingletonBehaviour<AudioManager>.Instance.play("Hunter/Exit");
                     }
@@ -171,7 +171,7 @@ public class Player : Character
                 {
                     // Layer-0 object flag 2 at this tile selects the climb animation; without it,
                     // moving up is drawn as a jump and moving down as a fall.
-                    if (m_map.containsObject(0, position, 2))
+                    if (m_map.containsObject(MapController.PHYSICS_LAYER, position, 2))
                     {
                         if (!m_animator.currentAnimationName.Equals(climbString))
                         {
@@ -188,7 +188,7 @@ public class Player : Character
                 }
                 else if (direction.Equals(Vector2.down))
                 {
-                    if (m_map.containsObject(0, position, 2))
+                    if (m_map.containsObject(MapController.PHYSICS_LAYER, position, 2))
                     {
                         if (!m_animator.currentAnimationName.Equals(climbString))
                         {
@@ -216,7 +216,7 @@ public class Player : Character
             // while canFall holds.
             if (lastDirection.Equals(Vector2.up) || lastDirection.Equals(Vector2.down))
             {
-                if (m_map.containsObject(0, position, 2))
+                if (m_map.containsObject(MapController.PHYSICS_LAYER, position, 2))
                 {
                     if (!m_animator.currentAnimationName.Equals(climbIdleString))
                     {
@@ -250,7 +250,7 @@ public class Player : Character
             }
             else
             {
-                if (m_map.containsObject(0, position, 2))
+                if (m_map.containsObject(MapController.PHYSICS_LAYER, position, 2))
                 {
                     if (!m_animator.currentAnimationName.Equals(climbIdleString))
                     {
@@ -310,9 +310,9 @@ public class Player : Character
 
     public void checkForHeadStep()
     {
-        Entity ent = m_map.getEnemyEntity(position + Vector2.down);
+        Entity enemy = m_map.getEnemyEntity(position + Vector2.down);
         // Counts a step onto an enemy whose id has bit 4 set.
-        if (ent != null && (ent.id & 4) > 0)
+        if (enemy != null && (enemy.id & Entities.PATROLLER) > 0)
         {
             Debug.Log("adding to head count");
             m_controller.addWalkOnHeadCount();
@@ -326,31 +326,31 @@ public class Player : Character
     /// </summary>
     public override void checkCollision(bool init = false)
     {
-        if (m_map.hasEntity(3, position))
+        if (m_map.hasEntity(MapController.ENEMY_MISSILE_LAYER, position))
         {
-            Entity ent = m_map.getEntity(3, position);
-            if (ent.team != this.team)
+            Entity missile = m_map.getEntity(MapController.ENEMY_MISSILE_LAYER, position);
+            if (missile.team != this.team)
             {
-                ent.death();
+                missile.death();
                 death();
                 return;
             }
         }
-        if (m_map.hasEntity(0, position))
+        if (m_map.hasEntity(MapController.PHYSICS_LAYER, position))
         {
-            Entity ent = m_map.getEntity(0, position);
-            if ((ent.id & 256) != 0)
+            Entity tile = m_map.getEntity(MapController.PHYSICS_LAYER, position);
+            if ((tile.id & 256) != 0)
             {
                 death();
                 return;
             }
-            if ((ent.id & 8192) != 0)
+            if ((tile.id & 8192) != 0)
             {
                 Debug.Log("item pickup! yay!");
             }
         }
-        Ghost g = m_map.getEnemyEntity(position) as Ghost;
-        if (g != null)
+        Ghost ghost = m_map.getEnemyEntity(position) as Ghost;
+        if (ghost != null)
         {
             death();
         }

@@ -14,7 +14,7 @@ public class ReWalker : Character
         base.initialize(p_controller, p_layer);
         falls = true;
         patrolling = true;
-        team = 2;
+        team = Entity.ENEMY;
         setRenderOrder(4);
         m_reverseFlip = true;
         m_animateDeath = false;
@@ -78,7 +78,7 @@ public class ReWalker : Character
         m_map.removeEntity(layer, this);
         m_deadCount = DEAD_DELAY;
         direction = Vector2.zero;
-        m_animator.PlayWithCallBack("DEATH", delegate (SpriteAnimation x, SpriteAnimationData y)
+        m_animator.PlayWithCallBack("DEATH", delegate (SpriteAnimation animator, SpriteAnimationData clip)
         {
             m_animateDeath = false;
         });

@@ -19,7 +19,7 @@ public class Skeleton : Character
 		base.initialize(p_controller, p_layer);
 		falls = true;
 		patrolling = true;
-		team = 2;
+		team = Entity.ENEMY;
 		setRenderOrder(4);
 		m_reverseFlip = true;
 		// A prefab facing right (scale x of 1) starts looking right; any other scale starts
@@ -71,14 +71,14 @@ public class Skeleton : Character
 			return;
 		} else {
 			//Check if any player entity is in our looking direction, if so, the skeleton attacks
-			Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + looking);
+			Entity entityAhead = m_map.getEntity(MapController.ENTITY_LAYER, position + looking);
 			// A character in the entity layer one cell ahead is killed before any move is tried.
-			if(player != null && ((player.id & Entities.PLAYER) != 0) && canKillPlayer()) {
+			if(entityAhead != null && ((entityAhead.id & Entities.PLAYER) != 0) && canKillPlayer()) {
 				setKilledPlayer();
 				m_controller.player.hit();
 				direction = Vector2.zero;
 				return;
-			} else if(!canKillPlayer() && player != null && ((player.id & Entities.PLAYER) != 0)) {
+			} else if(!canKillPlayer() && entityAhead != null && ((entityAhead.id & Entities.PLAYER) != 0)) {
 				direction = looking;
 			} else if(m_map.canMove(this, looking)) {
 				direction = looking;
@@ -98,8 +98,8 @@ public class Skeleton : Character
 		if(!m_chaseHead) {
 			m_map.move(layer, this, p_direction);
 		} else {
-			Entity e = m_map.getEntity(layer, position);
-			if(e == this) {
+			Entity occupant = m_map.getEntity(layer, position);
+			if(occupant == this) {
 				m_map.removeEntity(layer, this);
 			}
 		}

@@ -25,11 +25,11 @@ public class SpawnWalker : Entity
         }
         if(m_spawning) {
             //if a walker can be spawned:
-            Entity playerEntity = m_map.getEntity(MapController.ENTITY_LAYER, position);
+            Entity occupant = m_map.getEntity(MapController.ENTITY_LAYER, position);
             Entity stake = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, position);
             // The walker appears only once neither the entity layer nor the stake layer holds
             // anything on this cell.
-            if(playerEntity == null && stake == null) {
+            if(occupant == null && stake == null) {
                 //Determine which side to spawn from
                 int side = -1;
                 if(m_controller.player.position.x > this.position.x) {
@@ -42,8 +42,8 @@ public class SpawnWalker : Entity
             }
             return;
         }
-        Entity e = m_map.getEntity(MapController.ENTITY_LAYER, position);
-        if(e != null && ((e.id & Entities.PLAYER) != 0)) {
+        Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, position);
+        if(entity != null && ((entity.id & Entities.PLAYER) != 0)) {
             m_spawning = true;
             m_animator.Play("OPEN");
             SingletonBehaviour<AudioManager>.Instance.play("Vampire/Spawn");

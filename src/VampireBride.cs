@@ -53,8 +53,8 @@ public class VampireBride : Character
         //Check if player died
         if(!direction.Equals(Vector2.zero)) {
             // If the next cell holds a character, the bride kills it instead of moving.
-            Entity player = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
-            if(player != null && ((player.id & Entities.PLAYER) != 0)) {
+            Entity entityAhead = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
+            if(entityAhead != null && ((entityAhead.id & Entities.PLAYER) != 0)) {
                 setKilledPlayer();
                 m_controller.player.hit();
                 return;
@@ -69,16 +69,16 @@ public class VampireBride : Character
         base.checkCollision(init);
         List<Entity> playerEnts = m_map.playerEntities;
         for(int i = 0; i < playerEnts.Count; i++) {
-            Entity e = playerEnts[i];
+            Entity entity = playerEnts[i];
             // Standing on holy water kills the bride.
-            if(e.position.Equals(position) && e is HolyWater) {
+            if(entity.position.Equals(position) && entity is HolyWater) {
                 death();
             }
         }
-        Character player = m_map.getEntity(MapController.ENTITY_LAYER, position + Vector2.up) as Character;
+        Character characterAbove = m_map.getEntity(MapController.ENTITY_LAYER, position + Vector2.up) as Character;
         // A player directly on top of her dies, unless an entity with 0x0002 is also on that cell.
-        if(player != null && player is Player && !m_map.containsObject(MapController.PHYSICS_LAYER, position + Vector2.up, 0x0002)) {
-            player.death();
+        if(characterAbove != null && characterAbove is Player && !m_map.containsObject(MapController.PHYSICS_LAYER, position + Vector2.up, 0x0002)) {
+            characterAbove.death();
         }
     }
 
@@ -119,9 +119,9 @@ public class VampireBride : Character
             }
 
             testPoint += Vector2.down;
-            Entity e = m_map.getEntity(MapController.ENTITY_LAYER, testPoint);
-            Entity m = m_map.getEntity(MapController.PHYSICS_LAYER, testPoint);
-            if(m == null && e == null) {
+            Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, testPoint);
+            Entity tile = m_map.getEntity(MapController.PHYSICS_LAYER, testPoint);
+            if(tile == null && entity == null) {
                 count++;
             } else {
                 findGround = true;
