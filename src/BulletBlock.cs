@@ -49,31 +49,23 @@ public class BulletBlock : Entity
 		}
 	}
 
-    public void setDirection(int l_direction)
+    public void setDirection(int p_direction)
     {
-        switch(l_direction) {
+        switch(p_direction) {
             case (int)BulletDirection.RIGHT:
-                Vector2 dir = Vector2.right;
-                looking = dir;
-                direction = dir;
+                direction = looking = Vector2.right;
                 m_animSuffix = "R_L";
                 break;
             case (int)BulletDirection.DOWN:
-                dir = Vector2.down;
-                looking = dir;
-                direction = dir;
+                direction = looking = Vector2.down;
                 m_animSuffix = "U_D";
                 break;
             case (int)BulletDirection.LEFT:
-                dir = Vector2.left;
-                looking = dir;
-                direction = dir;
+                direction = looking = Vector2.left;
                 m_animSuffix = "R_L";
                 break;
             case (int)BulletDirection.UP:
-                dir = Vector2.up;
-                looking = dir;
-                direction = dir;
+                direction = looking = Vector2.up;
                 m_animSuffix = "U_D";
                 break;
         }
@@ -142,9 +134,9 @@ public class BulletBlock : Entity
 
     public override Meta getMeta()
     {
-        Meta m = base.getMeta();
-        m.values.Add("count", m_count);
-        m.values.Add("fired", m_fired);
-        return m;
+        Meta meta = base.getMeta();
+        meta.values.Add("count", m_count);
+        meta.values.Add("fired", m_fired);
+        return meta;
     }
 }

@@ -69,19 +69,19 @@ public class Crate : Entity
 		m_map.addEntity(MapController.ENTITY_LAYER, l_player, l_statuePosition);
 		m_map.addEntity(MapController.ENTITY_LAYER, this, l_playerPosition); 
 
-		m_animator.PlayWithCallBack("break", (x, y) => {
+		m_animator.PlayWithCallBack("break", (p_animation, p_data) => {
 			
 			m_controller.m_stopInput = false;
 
 			m_animator.Play("idle");
 			
-			Vector2 x1 = position;
+			Vector2 l_previousPosition = position;
 			position = l_player.position;
-			l_player.position = x1;
+			l_player.position = l_previousPosition;
 
-			Vector2 x2 = transform.position;
+			Vector2 l_previousWorldPosition = transform.position;
 			transform.position = l_player.transform.position;
-			l_player.transform.position = x2;
+			l_player.transform.position = l_previousWorldPosition;
 		});
 
 	}

@@ -8,8 +8,8 @@ public class FireTile : Entity
 	public override void initialize(GameController p_controller, int p_layer)
 	{
 		base.initialize(p_controller, p_layer);
-		id = 16384;
-		layer = 0;
+		id = Tile.FIRE;
+		layer = MapController.PHYSICS_LAYER;
 		material = EntityMaterial.FIRE;
 	}
 }

@@ -33,8 +33,8 @@ public class Guillotine : Character
 		base.initialize(p_controller, p_layer);
 		active = true;
 		id = 32;
-		layer = 1;
-		team = 1;
+		layer = MapController.ENTITY_LAYER;
+		team = Entity.PLAYER;
 		direction = Vector2.zero;
 		m_bladeDirection = Vector2.down;
 		setRenderOrder(0);
@@ -87,10 +87,10 @@ public class Guillotine : Character
 		{
 			m_bladeDirection = Vector2.up;
 		}
-		Entity entity = m_map.getEntity(1, m_bladePosition + m_bladeDirection);
+		Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_bladePosition + m_bladeDirection);
 		// On the way up, the blade lifts the hero standing above it one cell and runs two of his
 		// move frames right away.
-		if (entity != null && (entity.id & 1) != 0 && m_bladeDirection.Equals(Vector2.up))
+		if (entity != null && (entity.id & Entities.PLAYER) != 0 && m_bladeDirection.Equals(Vector2.up))
 		{
 			entity.direction = m_bladeDirection;
 			entity.planMove();
@@ -108,7 +108,7 @@ public class Guillotine : Character
 
 	public override void checkCollision(bool init = false)
 	{
-		Entity entity = m_map.getEntity(1, m_bladePosition);
+		Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_bladePosition);
 		if (entity != null && entity is Character && entity != this)
 		{
 			entity.death();
@@ -117,29 +117,29 @@ public class Guillotine : Character
 
 	private int getFloorDistance()
 	{
-		bool flag = false;
-		Vector2 vector = position;
-		int num = 0;
-		while (!flag)
+		bool blocked = false;
+		Vector2 cell = position;
+		int distance = 0;
+		while (!blocked)
 		{
 			// Stops at y 0 so an open column cannot loop forever.
-			if (vector.y <= 0f)
+			if (cell.y <= 0f)
 			{
 				break;
 			}
-			vector += Vector2.down;
-			Entity entity = m_map.getEntity(1, vector);
-			Entity entity2 = m_map.getEntity(0, vector);
-			if (entity2 == null && entity == null)
+			cell += Vector2.down;
+			Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, cell);
+			Entity tile = m_map.getEntity(MapController.PHYSICS_LAYER, cell);
+			if (tile == null && entity == null)
 			{
-				num++;
+				distance++;
 			}
 			else
 			{
-				flag = true;
+				blocked = true;
 			}
 		}
-		return num;
+		return distance;
 	}
 
 	public override Meta getMeta()

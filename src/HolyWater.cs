@@ -15,7 +15,7 @@ public class HolyWater : Entity
 
 	public override void checkCollision(bool init = false)
 	{
-		Entity entity = m_map.getEntity(1, position);
+		Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, position);
 		if ((bool)entity && (entity is Chaser || entity is VampireBride))
 		{
 			death();
@@ -28,14 +28,14 @@ public class HolyWater : Entity
 		direction = Vector2.down;
 		// Any layer-0 entity below stops it, as does a layer-1 entity with id bit 2; otherwise it
 		// falls one cell per turn.
-		Entity entity = m_map.getEntity(0, position + Vector2.down);
-		if (entity != null)
+		Entity tileBelow = m_map.getEntity(MapController.PHYSICS_LAYER, position + Vector2.down);
+		if (tileBelow != null)
 		{
 			death();
 			return;
 		}
-		Entity entity2 = m_map.getEntity(1, position + Vector2.down);
-		if (entity2 != null && (entity2.id & 2) != 0)
+		Entity entityBelow = m_map.getEntity(MapController.ENTITY_LAYER, position + Vector2.down);
+		if (entityBelow != null && (entityBelow.id & Entities.CRATE) != 0)
 		{
 			death();
 		}

@@ -25,7 +25,7 @@ public class HolyWaterJar : Entity
         base.initialize(p_controller, p_layer);
 
         id = 32;
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
 
         setRenderOrder(6);
     }
@@ -54,8 +54,8 @@ public class HolyWaterJar : Entity
     public void checkCollisionWithPlayer()
     {
         // Any layer-1 entity on the switch tile presses it, not only the player.
-        Entity en = m_map.getEntity(1, m_switchPos);
-        if (null != en)
+        Entity occupant = m_map.getEntity(MapController.ENTITY_LAYER, m_switchPos);
+        if (null != occupant)
         {
             if (!m_open)
             {
@@ -86,8 +86,8 @@ public class HolyWaterJar : Entity
 
     public void checkCollisionWithStake()
     {
-        Entity en = m_map.getEntity(2, m_switchPos);
-        if (null != en)
+        Entity stake = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, m_switchPos);
+        if (null != stake)
         {
             if (!m_open)
             {

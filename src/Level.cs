@@ -22,10 +22,10 @@ public class Level
     /// </summary>
     public void decode(string p_json)
     {
-        var obj = Json.Deserialize(p_json) as IDictionary;
-        var jsonLevel = obj["level"] as IDictionary;
-        var jsonConns = obj["conn"] as IList;
-        var jsonPaths = obj["paths"] as IList;
+        var jsonRoot = Json.Deserialize(p_json) as IDictionary;
+        var jsonLevel = jsonRoot["level"] as IDictionary;
+        var jsonConns = jsonRoot["conn"] as IList;
+        var jsonPaths = jsonRoot["paths"] as IList;
 
         name = getString(jsonLevel, "name");
         width = getInt(jsonLevel, "width");
@@ -37,16 +37,16 @@ public class Level
         Character.enemyWalkPhase = getInt(jsonLevel, "enemyWalkPhase");
 
         level = new List<string[,]>();
-        var jsonLayers = obj["layers"] as IDictionary;
+        var jsonLayers = jsonRoot["layers"] as IDictionary;
         {
-            List<string> intList = null;
-            string[,] bloc = null;
+            List<string> cells = null;
+            string[,] grid = null;
             string jsonString = string.Empty;
             for (int i = 0; i < LAYER_NAMES.Length; i++)
             {
                 // Grids are indexed [row, column], that is [y, x], with row 0 taken from the start
                 // of the data.
-                bloc = new string[height, width];
+                grid = new string[height, width];
                 jsonString = getString(jsonLayers, LAYER_NAMES[i]);
                 if (string.IsNullOrEmpty(jsonString))
                 {
@@ -55,7 +55,7 @@ public class Level
                     {
                         for (int k = 0; k < width; k++)
                         {
-                            bloc[j, k] = "-";
+                            grid[j, k] = "-";
                         }
                     }
                 }
@@ -63,17 +63,17 @@ public class Level
                 {
                     // The uncompressed list must hold at least width*height entries in row-major
                     // order. For width 4, cell (j=1,k=2) reads index 6.
-                    intList = RLE.uncompress(jsonString, ':', ',');
+                    cells = RLE.uncompress(jsonString, ':', ',');
                     for (int j = 0; j < height; j++)
                     {
                         for (int k = 0; k < width; k++)
                         {
-                            bloc[j, k] = intList[k + j * width];
+                            grid[j, k] = cells[k + j * width];
                         }
                     }
 
                 }
-                level.Add(bloc);
+                level.Add(grid);
             }
         }
 
@@ -83,14 +83,14 @@ public class Level
         connections = new List<Connection>();
         if (jsonConns != null)
         {
-            foreach (IDictionary job in jsonConns)
+            foreach (IDictionary jsonConn in jsonConns)
             {
                 var connection = new Connection();
                 // Y values in the file are flipped against height. With height 10, sy=3 becomes 7.
-                int sourceY = height - getInt(job, "sy");
-                int targetY = height - getInt(job, "my");
-                connection.source = new Vector2(getInt(job, "sx"), sourceY);
-                connection.target = new Vector2(getInt(job, "mx"), targetY);
+                int sourceY = height - getInt(jsonConn, "sy");
+                int targetY = height - getInt(jsonConn, "my");
+                connection.source = new Vector2(getInt(jsonConn, "sx"), sourceY);
+                connection.target = new Vector2(getInt(jsonConn, "mx"), targetY);
                 connections.Add(connection);
                 info += string.Format("{0} => {1}\n", connection.source, connection.target);
             }
@@ -100,19 +100,19 @@ public class Level
         paths = new List<NodePath>();
         if (jsonPaths != null)
         {
-            foreach (IDictionary job in jsonPaths)
+            foreach (IDictionary jsonPath in jsonPaths)
             {
                 var path = new NodePath();
-                path.target = new Vector2(getInt(job, "x"), height - getInt(job, "y"));
+                path.target = new Vector2(getInt(jsonPath, "x"), height - getInt(jsonPath, "y"));
                 path.points = new List<Vector2>();
-                var nodesArray = job["pts"] as IList;
+                var nodesArray = jsonPath["pts"] as IList;
                 info += string.Format("target: {0}\n", path.target);
                 // A path with no "pts" gives a null list here, and foreach then throws.
                 foreach (IDictionary node in nodesArray)
                 {
-                    var vect = new Vector2(getInt(node, "x"), height - getInt(node, "y"));
-                    path.points.Add(vect);
-                    info += string.Format("node: {0}\n", vect);
+                    var point = new Vector2(getInt(node, "x"), height - getInt(node, "y"));
+                    path.points.Add(point);
+                    info += string.Format("node: {0}\n", point);
                 }
                 paths.Add(path);
             }

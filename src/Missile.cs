@@ -21,15 +21,15 @@ public class Missile : Entity
         m_animator.Play("IDLE");
 
         // Team 1 stakes draw outside sprite masks until pinned.
-        if (team == 1)
+        if (team == Entity.PLAYER)
         {
             m_renderer.maskInteraction = SpriteMaskInteraction.VisibleOutsideMask;
         }
-        if (team == 1)
+        if (team == Entity.PLAYER)
         {
             material = EntityMaterial.WOOD;
         }
-        if (team == 2)
+        if (team == Entity.ENEMY)
         {
             material = EntityMaterial.FIRE;
         }
@@ -45,16 +45,16 @@ public class Missile : Entity
         if (looking.Equals(Vector2.right))
         {
             rotation = 0f;
-            flipX = team.Equals(2);
+            flipX = team.Equals(Entity.ENEMY);
         }
         else if (looking.Equals(Vector2.left))
         {
             rotation = 0f;
-            flipX = team.Equals(1);
+            flipX = team.Equals(Entity.PLAYER);
         }
         else if (looking.Equals(Vector2.up))
         {
-            if (team == 1)
+            if (team == Entity.PLAYER)
             {
                 flipX = false;
                 rotation = 90f;
@@ -66,7 +66,7 @@ public class Missile : Entity
         }
         else if (looking.Equals(Vector2.down))
         {
-            if (team == 1)
+            if (team == Entity.PLAYER)
             {
                 flipX = false;
                 rotation = 270f;
@@ -90,19 +90,19 @@ public class Missile : Entity
         setRenderOrder(2);
         m_renderer.sortingOrder = 199;
 
-        Character cc = m_map.getEntity(1, position) as Character;
+        Character character = m_map.getEntity(MapController.ENTITY_LAYER, position) as Character;
         // Hits only living enemies of another team that can kill the player.
-        if (null != cc && !cc.deathDiving && cc.team != team && cc.canKillPlayer())
+        if (null != character && !character.deathDiving && character.team != team && character.canKillPlayer())
         {
-            if (!cc.indestructible)
+            if (!character.indestructible)
             {
-                cc.m_hitSide = looking;
-                cc.m_lastHitEntity = this;
-                cc.hit();
+                character.m_hitSide = looking;
+                character.m_lastHitEntity = this;
+                character.hit();
             }
-            else if (cc is VampireBride)
+            else if (character is VampireBride)
             {
-                VampireBride vbride = cc as VampireBride;
+                VampireBride vbride = character as VampireBride;
                 vbride.m_flashWhiteEffect.flash();
             }
             // The missile is consumed even against indestructible targets.
@@ -119,14 +119,14 @@ public class Missile : Entity
         }
 
         direction = this.looking;
-        Entity en1 = m_map.getEntity(0, position + direction);
-        Entity en2 = m_map.getEntity(0, position);
+        Entity nextEntity = m_map.getEntity(MapController.PHYSICS_LAYER, position + direction);
+        Entity currentTile = m_map.getEntity(MapController.PHYSICS_LAYER, position);
 
         // Checking fire first means a stake entering fire this turn already burns for the checks
         // below.
         checkFireCollision(position + direction);
 
-        if (null != en1 && en1.material == EntityMaterial.FIRE && team == 1)
+        if (null != nextEntity && nextEntity.material == EntityMaterial.FIRE && team == Entity.PLAYER)
         {
             m_isOnFire = true;
         }
@@ -138,22 +138,22 @@ public class Missile : Entity
 
         // Id bit 2048 on the current or next tile stops the missile without pinning; NoStakeWall
         // uses 2049.
-        if (null != en2 && (en2.id & 2048) != 0)
+        if (null != currentTile && (currentTile.id & 2048) != 0)
         {
             death();
             return;
         }
 
-        if (null != en1 && (en1.id & 2048) != 0)
+        if (null != nextEntity && (nextEntity.id & 2048) != 0)
         {
             death();
             return;
         }
 
-        if (null != en1 && (en1.id & 1) != 0)
+        if (null != nextEntity && (nextEntity.id & 1) != 0)
         {
             // Only team 1 stakes with id 1 pin into solid tiles with bit 1; anything else breaks.
-            if (team == 1 && id == 1 && (en1.id & 2048) == 0)
+            if (team == Entity.PLAYER && id == 1 && (nextEntity.id & 2048) == 0)
             {
                 pin();
             }
@@ -165,7 +165,7 @@ public class Missile : Entity
             return;
         }
 
-        if (null != en1 && (en1.id & 4) != 0)
+        if (null != nextEntity && (nextEntity.id & 4) != 0)
         {
             // Nudged a quarter tile forward so the death animation shows against the obstacle with
             // bit 4.
@@ -174,13 +174,13 @@ public class Missile : Entity
             return;
         }
 
-        en1 = m_map.getEntity(1, position + direction);
+        nextEntity = m_map.getEntity(MapController.ENTITY_LAYER, position + direction);
 
-        if (null != en1 && en1 is Mummy && team == 2)
+        if (null != nextEntity && nextEntity is Mummy && team == Entity.ENEMY)
         {
-            Mummy mm = (Mummy)en1;
-            mm.m_lastHitEntity = this;
-            mm.hit();
+            Mummy mummy = (Mummy)nextEntity;
+            mummy.m_lastHitEntity = this;
+            mummy.hit();
 
             death();
             return;
@@ -190,25 +190,25 @@ public class Missile : Entity
 
         // Position equality skips entities registered on this tile for another body part, like the
         // boss head.
-        if (null != en1 && ((en1.id & 2) != 0) && (en1.position == (this.position + direction)))
+        if (null != nextEntity && ((nextEntity.id & Entities.CRATE) != 0) && (nextEntity.position == (this.position + direction)))
         {
             // Cast assumes every layer-1 entity with id bit 2 is a Crate.
-            Crate c = en1 as Crate;
-            if (c.m_isSwapStatue)
+            Crate crate = nextEntity as Crate;
+            if (crate.m_isSwapStatue)
             {
-                c.activateSwapStatue();
+                crate.activateSwapStatue();
             }
             
             death();
             return;
         }
 
-        en1 = m_map.getEntity(0, position + direction);
+        nextEntity = m_map.getEntity(MapController.PHYSICS_LAYER, position + direction);
         // Id bit 32768 marks a reflector; only stakes bounce. Each reflectDirection accepts two
         // incoming directions and turns them 90 degrees; the other directions break the stake.
-        if ((team == 1) && (null != en1) && ((en1.id & 32768) != 0))
+        if ((team == Entity.PLAYER) && (null != nextEntity) && ((nextEntity.id & 32768) != 0))
         {
-            ReflectorMC reflector = en1 as ReflectorMC;
+            ReflectorMC reflector = nextEntity as ReflectorMC;
             if (reflector.reflectDirection == 0)
             {
                 if (direction.Equals(Vector2.left))
@@ -297,22 +297,22 @@ public class Missile : Entity
         // that tile already holds one.
         m_map.removeEntity(layer, this);
 
-        if (!m_map.containsObject(0, position, 2))
+        if (!m_map.containsObject(MapController.PHYSICS_LAYER, position, 2))
         {
-            layer = 0;
+            layer = MapController.PHYSICS_LAYER;
             id = 2;
             m_map.addEntity(layer, this);
         }
 
         // Both branches play PIN; only a layer-1 occupant in the tile adds a 12-tick player shake.
-        if (!m_map.containsObject(1, position, 1))
+        if (!m_map.containsObject(MapController.ENTITY_LAYER, position, Entities.PLAYER))
         {
             m_animator.Play("PIN");
         }
         else
         {
             m_animator.Play("PIN");
-            m_controller.player.stakeShake = 12;
+            m_controller.player.stakeShake = Player.STAKE_SHAKE_DELAY;
         }
 
         setRenderOrder(2);
@@ -333,7 +333,7 @@ public class Missile : Entity
 
         // Only a team 1 stake with id 1 uses the stake sound; pinned stakes have id 2 and
         // fireballs are team 2.
-        if (team == 1 && id == 1)
+        if (team == Entity.PLAYER && id == 1)
         {
             SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Stake/Death", m_controller.player.position, position, 8, 1f);
         }
@@ -367,9 +367,9 @@ public class Missile : Entity
         if (animationName.Equals("PIN") || animationName.Equals("PINNED"))
         {
             m_animator.Play("PINNED");
-            if (!m_map.containsObject(0, position, 2))
+            if (!m_map.containsObject(MapController.PHYSICS_LAYER, position, 2))
             {
-                layer = 0;
+                layer = MapController.PHYSICS_LAYER;
                 id = 2;
                 m_map.addEntity(layer, this);
             }

@@ -28,8 +28,8 @@ public class Portcullis : Entity
     {
         base.initialize(p_controller, p_layer);
         id = 0x801;
-        layer = 0;
-        team = 1;
+        layer = MapController.PHYSICS_LAYER;
+        team = Entity.PLAYER;
         direction = Vector2.zero;
         setRenderOrder(0);
 
@@ -54,7 +54,7 @@ public class Portcullis : Entity
             {
                 // The head tile is unregistered before the length shrinks; in the other order the
                 // wrong tile would be removed.
-                m_map.removeEntity(0, this, m_headPosition);
+                m_map.removeEntity(MapController.PHYSICS_LAYER, this, m_headPosition);
                 m_length--;
                 direction = Vector2.up;
                 SingletonBehaviour<AudioManager>.Instance.playDistanceSound("Portcullis/Move", m_controller.player.position, position, 6);
@@ -77,14 +77,14 @@ public class Portcullis : Entity
         // checkCollision.
         if (m_headFuturePosition.y >= 0)
         {
-            Entity ent = m_map.getEntity(1, m_headFuturePosition);
-            Entity plat = m_map.getEntity(0, m_headFuturePosition);
+            Entity ent = m_map.getEntity(MapController.ENTITY_LAYER, m_headFuturePosition);
+            Entity plat = m_map.getEntity(MapController.PHYSICS_LAYER, m_headFuturePosition);
             if (plat == null)
             {
                 if (ent == null || (ent != null && !ent.indestructible))
                 {
                     m_length++;
-                    m_map.addEntity(0, this, m_headPosition);
+                    m_map.addEntity(MapController.PHYSICS_LAYER, this, m_headPosition);
                     return true;
                 }
             }
@@ -94,7 +94,7 @@ public class Portcullis : Entity
 
     public override void checkCollision(bool init = false)
     {
-        Entity ent = m_map.getEntity(1, m_headPosition);
+        Entity ent = m_map.getEntity(MapController.ENTITY_LAYER, m_headPosition);
         if (ent != null && ent is Character)
         {
             ent.death();
@@ -113,7 +113,7 @@ public class Portcullis : Entity
 
     public void checkCollisionWithPlayer()
     {
-        Entity ent = m_map.getEntity(1, m_switchPos);
+        Entity ent = m_map.getEntity(MapController.ENTITY_LAYER, m_switchPos);
         if (null != (ent))
         {
             if (!m_open)
@@ -136,7 +136,7 @@ public class Portcullis : Entity
 
     public void checkCollisionWithStake()
     {
-        Entity ent = m_map.getEntity(2, m_switchPos);
+        Entity ent = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, m_switchPos);
         if (null != (ent))
         {
             if (!m_open)
@@ -160,8 +160,8 @@ public class Portcullis : Entity
             var len = 1 * m_length;
             if (Mathf.Abs(m_portcullis.size.y - len + PORTCULLIS_HEAD_LENGTH) > float.Epsilon)
             {
-                var buf = new Vector2(m_portcullis.size.x, len + PORTCULLIS_HEAD_LENGTH);
-                m_portcullis.size = Vector2.MoveTowards(m_portcullis.size, buf, 1f / 3f);
+                var targetSize = new Vector2(m_portcullis.size.x, len + PORTCULLIS_HEAD_LENGTH);
+                m_portcullis.size = Vector2.MoveTowards(m_portcullis.size, targetSize, 1f / 3f);
             }
         }
     }
@@ -175,8 +175,8 @@ public class Portcullis : Entity
         // offsets 1..length.
         for (int i = 1; i < m_length + 1; i++)
         {
-            Vector2 vector = new Vector2(position.x, position.y - i);
-            m_map.addEntity(0, this, vector);
+            Vector2 tilePosition = new Vector2(position.x, position.y - i);
+            m_map.addEntity(MapController.PHYSICS_LAYER, this, tilePosition);
         }
         if (m_open)
         {

@@ -31,7 +31,7 @@ public class Quicksand : Entity
 
     public override void checkCollision(bool init = false)
     {
-        Entity ent = m_map.getEntity(1, position + Vector2.up);
+        Entity ent = m_map.getEntity(MapController.ENTITY_LAYER, position + Vector2.up);
         if (ent is Player)
         {
             Player player = ent as Player;

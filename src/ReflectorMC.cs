@@ -20,7 +20,7 @@ public class ReflectorMC : Entity
     {
         base.initialize(p_controller, p_layer);
         id = 0xC000;
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
         // A random start frame keeps several mirrors from animating in sync.
         m_animator.playFrom = UnityEngine.Random.Range(0,15);
         m_animator.Play("idle");
@@ -50,12 +50,12 @@ public class ReflectorMC : Entity
 
     public void playHitEffect()
     {
-        GameObject gb = Object.Instantiate(m_reflectEffect.gameObject);
-        gb.transform.position = position;
-        SpriteAnimation anim = gb.GetComponent<SpriteAnimation>();
+        GameObject effect = Object.Instantiate(m_reflectEffect.gameObject);
+        effect.transform.position = position;
+        SpriteAnimation anim = effect.GetComponent<SpriteAnimation>();
         anim.Play("explode");
         SingletonBehaviour<AudioManager>.Instance.playDistanceSound("reflector", m_controller.player.position, position, 0);
         // The effect object is destroyed once its animation has finished.
-        Object.Destroy(gb, anim.GetCurrentAnimationLength());
+        Object.Destroy(effect, anim.GetCurrentAnimationLength());
     }
 }

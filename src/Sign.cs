@@ -16,7 +16,7 @@ public class Sign : Entity
     {
         base.initialize(p_controller, p_layer);
         id = 0x1000;
-        layer = 0;
+        layer = MapController.PHYSICS_LAYER;
         m_tutorialAnimator.gameObject.SetActive(false);
         setup();
         this.StartCoroutine(initTutorial());

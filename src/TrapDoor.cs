@@ -38,8 +38,8 @@ public class TrapDoor : Entity
     public void checkCollisionWithPlayer() {
         // Any player-layer entity on the switch holds the door open; leaving it closes the door
         // again.
-        Entity e = m_map.getEntity(MapController.ENTITY_LAYER, m_switchPos);
-        if(null != e) {
+        Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_switchPos);
+        if(null != entity) {
             if(!m_open) {
                 m_open = true;
                 id = 0x40;
@@ -62,9 +62,9 @@ public class TrapDoor : Entity
     }
 
     public void checkCollisionWithStake() {
-        Entity e = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, m_switchPos);
+        Entity stake = m_map.getEntity(MapController.PLAYER_MISSILE_LAYER, m_switchPos);
         // A stake-opened door never closes again, because this branch has no else.
-        if(null != e) {
+        if(null != stake) {
             if(!m_open) {
                 m_open = true;
                 id = 0x40;
