@@ -127,10 +127,10 @@ public class ApplicationGameState : ApplicationState {
         // The screenshot is taken at end of frame so the whole rendered frame is captured.
         yield return new WaitForEndOfFrame();
 
-        Texture2D m_shareTexture = MobileNativeShare.CaptureScreenshot();
+        Texture2D shareTexture = MobileNativeShare.CaptureScreenshot();
 
         yield return new WaitForEndOfFrame();
-        MobileNativeShare.ShareTexture2D(m_shareTexture, "turn-undead-screen-shot", "Play #TurnUndead by @ralnozo and start slayin’ some vampires! 👻⚔\uFE0F🦇");
+        MobileNativeShare.ShareTexture2D(shareTexture, "turn-undead-screen-shot", "Play #TurnUndead by @ralnozo and start slayin’ some vampires! 👻⚔\uFE0F🦇");
         
         yield return new WaitForEndOfFrame();
 
@@ -254,9 +254,9 @@ public class ApplicationGameState : ApplicationState {
     {
         // Completing index 11 plays the transition instead of the interstitial. AudioManager
         // switches to the Egypt music for indices above 11.
-        var lastLevelIndex = 11;
+        var lastLondonLevelIndex = 11;
 
-        if (m_controller.levelData.getCurrentIndex() == lastLevelIndex)
+        if (m_controller.levelData.getCurrentIndex() == lastLondonLevelIndex)
         {
             m_transition = m_viewController.open(ViewDefinition.TRANSITION_LONDON_TO_EGYPT) as LondonToEgyptTransition;
         }

@@ -209,17 +209,17 @@ public class AudioManager : SingletonBehaviour<AudioManager> {
         // Sounds at or beyond 12 units are not played at all.
         if(dist < SOUND_DIST_MAX)
         {
-            var d = (SOUND_DIST_MAX - dist) * INV_SOUND_DIS_MAX;
+            var gain = (SOUND_DIST_MAX - dist) * INV_SOUND_DIS_MAX;
 
             if(p_audio.randomClips != null && p_audio.randomClips.Count > 0)
             {
                 // Played at the camera position so the built-in 3D rolloff does not apply; the
                 // distance only scales the volume.
-                AudioSource.PlayClipAtPoint(p_audio.randomClips[UnityEngine.Random.Range(0,p_audio.randomClips.Count)], Camera.main.transform.position, d * p_volumeScale);
+                AudioSource.PlayClipAtPoint(p_audio.randomClips[UnityEngine.Random.Range(0,p_audio.randomClips.Count)], Camera.main.transform.position, gain * p_volumeScale);
             }
             else
             {
-                AudioSource.PlayClipAtPoint(p_audio.clip, Camera.main.transform.position, d * p_volumeScale);
+                AudioSource.PlayClipAtPoint(p_audio.clip, Camera.main.transform.position, gain * p_volumeScale);
             }
         }
     }

@@ -54,7 +54,7 @@ public class Cloud : MonoBehaviour
 
 			l_ghostRenderer.sortingOrder = m_renderer.sortingOrder + 1;
 		
-			l_ghostRenderer.material.DOFade(0.0f, 0.6f).OnComplete(
+			l_ghostRenderer.material.DOFade(0.0f, GameController.UNDO_GHOST_FADE_DURATION).OnComplete(
 			() => {
 				Destroy(l_ghost);
 			});

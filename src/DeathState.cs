@@ -9,7 +9,7 @@ public class DeathState : GameState
 
     public override void start() {
         // 45 frames pass before the level failure is reported.
-        m_deathCount = 45;
+        m_deathCount = GameController.DEATH_DELAY;
     }
 
     public override void update() {

@@ -10,9 +10,9 @@ public class EnemyMoveState : GameState
         // Enemies are moved every frame; collisions are resolved only when the turn timer runs
         // out.
         for(int i = 0; i < m_map.enemyEntities.Count; ++i) {
-            Entity e = m_map.enemyEntities[i];
-            if(e.active) {
-                e.move();
+            Entity enemy = m_map.enemyEntities[i];
+            if(enemy.active) {
+                enemy.move();
             }
             
         }

@@ -9,7 +9,7 @@ public class FinishState : GameState
 
     public override void start() {
         SingletonBehaviour<AudioManager>.Instance.play("Gameplay/Win");
-        m_finishCount = 60;
+        m_finishCount = GameController.FINISH_DELAY;
         // Turns the player round for the win pose.
         m_player.looking = m_player.looking * -1;
     }

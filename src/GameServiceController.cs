@@ -164,7 +164,7 @@ public class GameServiceController : MonoBehaviour
         int hasCheckedForAllCrosses  = PlayerPrefs.GetInt("All Crosses", 0);
 
         // Any is false on an empty list, so with no level data the achievement would be granted.
-        bool hasMissingCross = m_playerData.levelData.Any(x => x.crossCollected == false);
+        bool hasMissingCross = m_playerData.levelData.Any(level => level.crossCollected == false);
         if (!hasMissingCross && hasCheckedForAllCrosses == 0)
         {
             hasCheckedForAllCrosses = 1;

@@ -24,8 +24,8 @@ public class Glow : MonoBehaviour
 		m_renderer = GetComponent<SpriteRenderer>();
 		m_renderer.color = new Color(1f, 1f, 1f, fromAlphaValue);
 		Sequence s = DOTween.Sequence();
-		s.Append(m_renderer.DOFade(toAlphaValue, midFrame * 0.04f));
-		s.Append(m_renderer.DOFade(fromAlphaValue, (totalFrames - midFrame) * 0.04f));
+		s.Append(m_renderer.DOFade(toAlphaValue, midFrame * FRAME_TIME));
+		s.Append(m_renderer.DOFade(fromAlphaValue, (totalFrames - midFrame) * FRAME_TIME));
 		s.SetLoops(-1);
 	}
 }

@@ -23,8 +23,6 @@ public class IdleState : GameState
                 m_promptOpen = true;
             }
         }
-        // Not read anywhere.
-        Vector2 tmpLook = m_player.looking;
         m_player.direction = Vector2.zero;
         //check if player is reloading
         //Ignore all other input when reloading
@@ -55,11 +53,11 @@ public class IdleState : GameState
             if(!move && ((inputCode & (SwipeDirection.LEFT | SwipeDirection.RIGHT)) != 0)) {
                 if(m_map.hasEntity(MapController.ENTITY_LAYER, m_player.position + m_player.direction)) {
                     //check what type of entity
-                    Entity e = m_map.getEntity(MapController.ENTITY_LAYER, m_player.position + m_player.direction);
-                    if(e is Crate) {
-                        crate = e as Crate;
-                    } else if(e is Character) {
-                        enemyCharacter = e as Character;
+                    Entity entity = m_map.getEntity(MapController.ENTITY_LAYER, m_player.position + m_player.direction);
+                    if(entity is Crate) {
+                        crate = entity as Crate;
+                    } else if(entity is Character) {
+                        enemyCharacter = entity as Character;
                         if(enemyCharacter.team != m_player.team) {
                             // Walking into an enemy that can kill ends the level at once, with no
                             // undo point.
@@ -121,7 +119,7 @@ public class IdleState : GameState
             m_map.createUndoPoint();
             // Fires one stake from the player's cell in the facing direction; the next turn is
             // spent reloading.
-            m_map.createMissile(1, m_player.position, m_player.looking, 1);
+            m_map.createMissile(1, m_player.position, m_player.looking, Entity.PLAYER);
             SingletonBehaviour<AudioManager>.Instance.play("Hunter/Shoot");
             m_player.reloading = true;
             m_turnCount = GameController.TIME_PER_TURN;

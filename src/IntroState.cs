@@ -9,7 +9,7 @@ public class IntroState : GameState
 
     public override void start() {
         // 45 frames of intro before input is taken.
-        m_introCount = 45;
+        m_introCount = GameController.INTRO_DELAY;
         Character.playerWalkPhase = 0;
         Character.enemyWalkPhase = 0;
     }

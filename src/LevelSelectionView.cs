@@ -157,10 +157,10 @@ public class LevelSelectionView : View
 
     void onLevelButton()
     {
-        PlayerLevelData playerData = m_playerData.levelData[m_currentLevel];
+        PlayerLevelData data = m_playerData.levelData[m_currentLevel];
 
         // Checked again here even though the play button is disabled for locked levels.
-        if(playerData.unlocked)
+        if(data.unlocked)
         {
             m_levelAction();
         }

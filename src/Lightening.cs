@@ -45,10 +45,10 @@ public class Lightening : MonoBehaviour {
       SingletonBehaviour<AudioManager>.Instance.play("Gameplay/LighteningStrike");
       Sequence seq = DOTween.Sequence ();
       // Four 0.04-second tweens give two white flashes in about 0.16 seconds.
-      seq.Append (m_cam.DOColor (Color.white, 0.040000003f).SetEase(Ease.Flash)); 
-      seq.Append (m_cam.DOColor (Color.black, 0.040000003f).SetEase(Ease.Flash));
-      seq.Append (m_cam.DOColor (Color.white, 0.040000003f).SetEase(Ease.Flash));
-      seq.Append (m_cam.DOColor (Color.black, 0.040000003f).SetEase(Ease.Flash));
+      seq.Append (m_cam.DOColor (Color.white, GameController.FRAME_TIME).SetEase(Ease.Flash)); 
+      seq.Append (m_cam.DOColor (Color.black, GameController.FRAME_TIME).SetEase(Ease.Flash));
+      seq.Append (m_cam.DOColor (Color.white, GameController.FRAME_TIME).SetEase(Ease.Flash));
+      seq.Append (m_cam.DOColor (Color.black, GameController.FRAME_TIME).SetEase(Ease.Flash));
 
       m_animator.Play ("STRIKE");
       m_delay = STRIKE_DELAY;

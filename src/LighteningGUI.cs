@@ -45,10 +45,10 @@ public class LighteningGUI : MonoBehaviour
 	{
 		SingletonBehaviour<AudioManager>.Instance.play("Gameplay/LighteningStrike");
 		Sequence seq = DOTween.Sequence();
-		seq.Append(m_cam.DOColor(Color.white, 0.040000003f).SetEase(Ease.Flash));
-		seq.Append(m_cam.DOColor(Color.black, 0.040000003f).SetEase(Ease.Flash));
-		seq.Append(m_cam.DOColor(Color.white, 0.040000003f).SetEase(Ease.Flash));
-		seq.Append(m_cam.DOColor(Color.black, 0.040000003f).SetEase(Ease.Flash));
+		seq.Append(m_cam.DOColor(Color.white, GameController.FRAME_TIME).SetEase(Ease.Flash));
+		seq.Append(m_cam.DOColor(Color.black, GameController.FRAME_TIME).SetEase(Ease.Flash));
+		seq.Append(m_cam.DOColor(Color.white, GameController.FRAME_TIME).SetEase(Ease.Flash));
+		seq.Append(m_cam.DOColor(Color.black, GameController.FRAME_TIME).SetEase(Ease.Flash));
 
 		m_animator.Play("STRIKE");
 		m_delay = STRIKE_DELAY;

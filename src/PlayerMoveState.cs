@@ -12,9 +12,9 @@ public class PlayerMoveState : GameState
 
     public override void update() {
         for(int i = 0; i < m_map.playerEntities.Count; ++i) {
-            Entity e = m_map.playerEntities[i];
-            if(e.active) {
-                e.move();
+            Entity entity = m_map.playerEntities[i];
+            if(entity.active) {
+                entity.move();
             }
         }
         m_turnCount -= 1;
@@ -38,12 +38,12 @@ public class PlayerMoveState : GameState
         // fireball), so only the ones listed now are planned here.
         int count = m_map.enemyEntities.Count;
         for(int i = 0; i < count; ++i) {
-            Entity e = m_map.enemyEntities[i];
-            if(e.active) {
-                e.planMove();
+            Entity entity = m_map.enemyEntities[i];
+            if(entity.active) {
+                entity.planMove();
                 // FastWalker's second step.
-                if(e.doubleMove) {
-                    e.planMove();
+                if(entity.doubleMove) {
+                    entity.planMove();
                 }
             }
         }

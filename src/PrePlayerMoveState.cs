@@ -13,9 +13,9 @@ public class PrePlayerMoveState : GameState
     public override void update() {
         m_player.move();
         for(int i = 0; i < m_map.playerEntities.Count; ++i) {
-            Entity e = m_map.playerEntities[i];
-            if(e.active) {
-                e.move();
+            Entity entity = m_map.playerEntities[i];
+            if(entity.active) {
+                entity.move();
             }
         }
         m_turnCount -= 1;
@@ -24,11 +24,11 @@ public class PrePlayerMoveState : GameState
             // A stake fired this turn leaves the hunter's cell now, before any enemy moves.
             int count = m_map.playerEntities.Count;
             for(int i = 0; i < count; ++i) {
-                Entity e = m_map.playerEntities[i];
-                if(e.active) {
+                Entity entity = m_map.playerEntities[i];
+                if(entity.active) {
                     // Directions are planned afresh each turn; a pushed or landed crate keeps none.
-                    e.direction = Vector2.zero;
-                    e.planMove();
+                    entity.direction = Vector2.zero;
+                    entity.planMove();
                 }
             }
             m_turnCount = GameController.TIME_PER_TURN;

@@ -36,7 +36,7 @@ public class SpriteAnimation : MonoBehaviour
         m_onEnd = null;
         m_onKeyFrame = null;
         m_currentName = p_name;
-        m_current = m_animations.Find(x => x.name == p_name);
+        m_current = m_animations.Find(l_clip => l_clip.name == p_name);
         if (m_current == null && !s_missing.Contains(p_name))
         {
             s_missing.Add(p_name);
